@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public interface IPage
+    {
+        void ShowPage(int index);
+    }
+}
