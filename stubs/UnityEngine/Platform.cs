@@ -32,20 +32,22 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1;
         public float time;
-        bool m_playing;
+        bool m_playing, m_paused;
         float m_oneShot;
 
         public bool isPlaying { get { return m_playing || m_oneShot > 0; } }
+        // Play on a paused source resumes it where it was, as UnPause does.
         public void Play()
         {
             if (clip == null) return;
+            if (!m_paused) time = 0;
             m_playing = true;
-            time = 0;
+            m_paused = false;
             Engine.Played.Add(clip.name);
         }
-        public void Pause() { m_playing = false; }
-        public void UnPause() { m_playing = clip != null; }
-        public void Stop() { m_playing = false; time = 0; m_oneShot = 0; }
+        public void Pause() { m_paused |= m_playing; m_playing = false; }
+        public void UnPause() { m_playing = clip != null; m_paused = false; }
+        public void Stop() { m_playing = m_paused = false; time = 0; m_oneShot = 0; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
