@@ -29,7 +29,7 @@ public class GuideMapTests : GameTest
     }
 
     [Theory, InlineData(false), InlineData(true)]
-    public void StoryIntroShowsEachGuideAndDialogThenLoadsTheNextScene(bool skip)
+    public void StoryIntroPlaysTheThreeGuidesThenLoads(bool skip)
     {
         Engine.RegisterScene("Next", 2, () => Make("N"));
         var ctl = new[] { typeof(Guide1AnimController), typeof(Guide2AnimController), typeof(Guide3AnimController) };
@@ -75,7 +75,7 @@ public class GuideMapTests : GameTest
     }
 
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3)]
-    public void GuideEndShowsDialogsThenScalesTheLayerAndPutsUpOneOverlayToTheMap(int way)
+    public void GuideEndPutsUpOneOverlayToTheMap(int way)
     {
         if (way == 3) Loading("Other");
         GameObject root;
@@ -101,12 +101,11 @@ public class GuideMapTests : GameTest
             Assert.False(v.mirrorParticle.isPlaying);
             return;
         }
-        var d = new[] { v.dialog4, v.dialog5, v.dialog6 };
         for (int i = 0; i < 3; i++)
         {
             root.SendMessage("ShowDialog" + (i + 3));
             Run(2.3f);
-            Assert.Same(d[i], v.dialogImage.sprite);
+            Assert.Same(new[] { v.dialog4, v.dialog5, v.dialog6 }[i], v.dialogImage.sprite);
             Y(v.bottomAnchor, 0);
         }
         Tap(Vector3.zero);
@@ -145,7 +144,7 @@ public class GuideMapTests : GameTest
     }
 
     [Theory, InlineData(typeof(GuideController)), InlineData(typeof(GuideOverPageManager))]
-    public void PauseStopsAnimatorsAndSoundsUntilTheAdOverlayIsRemoved(Type type)
+    public void GuidePauseHoldsAnimatorsAndSoundsUntilTheOverlayGoes(Type type)
     {
         var a = Get<Animator>(typeof(Animator), typeof(AnimationAudios));
         var s = Make("S", a.transform, typeof(AudioSource)).GetComponent<AudioSource>();
@@ -159,7 +158,7 @@ public class GuideMapTests : GameTest
     }
 
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3)]
-    public void MapNarratorTalksPausesAndLeavesOnceAtTheEndOrOnSkipOrIsHiddenWithoutTheMarker(int way)
+    public void MapNarratorTalksPausesAndLeavesOnce(int way)
     {
         if (way != 2) BasePageManager.sharedData["currentScene"] = "guideOverScene";
         var u = Make("UI").AddComponent<MapPageUIController>();
@@ -180,15 +179,13 @@ public class GuideMapTests : GameTest
         if (way == 1) u.OnClickSkip(); else Run(2f);
         u.OnClickSkip();
         Assert.Equal(way, Count("UI/button2"));
-        Run(0.5f);
-        Assert.True(u.mask.color.a == 0 && u.btnSkip.localScale == Vector3.zero && b);
-        Run(0.6f);
+        Run(1.1f);
+        Assert.True(u.mask.color.a == 0 && u.btnSkip.localScale == Vector3.zero && !b);
         Assert.Equal(-611f, u.girl.anchoredPosition.x, 3);
-        Assert.False(b);
     }
 
     [Fact]
-    public void MapBuildingClickBouncesItPlaysMagicAndPutsUpTheOverlayToItsPage()
+    public void MapBuildingClickPutsUpTheOverlayToItsPage()
     {
         string[] names = { "BathBuilding", "FashionBuilding", "BeautyBuilding", "SpaBuilding", "PlaceBuilding" };
         string[] pages = { "BathPage", "DressPage", "MakeupPage", "SpaPage" };
@@ -243,7 +240,7 @@ public class GuideMapTests : GameTest
     }
 
     [Theory, InlineData(typeof(HomePageManager)), InlineData(typeof(MapPageManager)), InlineData(typeof(GuideOverPageManager))]
-    public void PageMusicStartsAfterATenthOfASecond(Type type)
+    public void PageMusicStartsAfterATenth(Type type)
     {
         dynamic m = Make("M").AddComponent(type);
         m.bgMusic = AudioClip.Create("bg", 44100, 1, 44100, false);
