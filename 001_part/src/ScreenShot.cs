@@ -33,11 +33,11 @@ public class ScreenShot
 	}
 	
 	//保存到app私有途径
-	static void SaveToLocal()
+	static string SaveToLocal()
 	{
+		string filename = null;
 		if(m_bytes != null && m_bytes.Length > 0)
 		{
-			string filename;
 			if(Application.platform == RuntimePlatform.OSXEditor || 
 			   Application.platform == RuntimePlatform.WindowsEditor)
 			{
@@ -47,7 +47,9 @@ public class ScreenShot
 			{
 				filename = Application.persistentDataPath + "/screenshot.png";
 			}
+			System.IO.File.WriteAllBytes(filename, m_bytes);
 		}
+		return filename;
 	}
 	
 	//保存到系统相册中
@@ -55,6 +57,7 @@ public class ScreenShot
 	{
 		if(m_bytes != null && m_bytes.Length > 0)
 		{
+			CallActivity("screenshotWriteToAlbum", SaveToLocal());
 		}
 	}
 	
@@ -63,11 +66,25 @@ public class ScreenShot
 	{
 		if(m_bytes != null && m_bytes.Length > 0)
 		{
+			CallActivity("sendEmail", SaveToLocal());
 		}
 	}
 	
 	public static void SetGameObject(string gameObjectName)
 	{
+		CallActivity("setGameObject", gameObjectName);
+	}
+
+	static void CallActivity(string method, params object[] args)
+	{
+		if(Application.platform == RuntimePlatform.Android)
+		{
+			using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			{
+				AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+				jo.Call(method, args);
+			}
+		}
 	}
 
 	public static void Clear()

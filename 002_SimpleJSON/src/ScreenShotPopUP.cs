@@ -57,6 +57,7 @@ public class ScreenShotPopUP : MonoBehaviour
 
 	private void SaveToAlbum ()
 	{
+		ScreenShot.ScreenshotWriteToAlbum ();
 	}
 
 	public void OnClickClose ()
