@@ -92,9 +92,10 @@ public class ShowPageTests : GameTest
         Assert.Equal(new[] { "ShowPage/photo_leadinline" }, Engine.Played);
         Run(1f);
         Assert.Null(GameObject.Find("[SceneLoading2]"));
+        Random.InitState(8);
         for (int i = 0; i < 40; i++, Run(1.05f)) model.PlayRandomSound();
         Assert.All(Engine.Played.Skip(1), p => Assert.StartsWith("Model/", p));
-        Assert.InRange(Engine.Played.Count, 3, 40);
+        Assert.InRange(Engine.Played.Count, 12, 28);
     }
 
     [Fact]
