@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Asset = BasePageManager.Asset;
+
+public class BathPageTests : GameTest
+{
+    BathPageManager page; BathModelController model; BathtubController tub; PageView view; RectTransform pane;
+    SceneLoading2 overlay; GameObject block;
+    readonly Transform[] pages = new Transform[5];
+    static readonly Vector2 ToolAt = new Vector2(512, 134);
+
+    static Sprite Spr() { return Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.one * 0.5f); }
+    static SpriteRenderer Sr(string name, Transform parent, float y = 0)
+    {
+        var sr = Make(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        sr.transform.localPosition = new Vector3(0, y);
+        return sr;
+    }
+    static Collider2D Box(SpriteRenderer sr, float size) { var b = sr.gameObject.AddComponent<BoxCollider2D>(); b.size = Vector2.one * size; return b; }
+    static string Hair(string h) { return "Model/Hair/" + h + "_hair1.png"; }
+
+    // The bath scene: the overlay from the map, model, tub, the manager and a tool pane of five pages (canvas 100 px a unit).
+    void Build(Action tools = null)
+    {
+        using (Engine.Deferred())
+        {
+            overlay = Loading("[SceneLoading2]").GetComponent<SceneLoading2>();
+            model = Make("Model", null, typeof(SpriteMask), typeof(AudioSource)).AddComponent<BathModelController>();
+            model.transform.localScale = Vector3.one * 0.7f;
+            model.hair = Sr("Hair", model.transform, 1.5f); model.hair1 = Sr("Hair1", model.transform, 1.5f);
+            model.hair1.gameObject.SetActive(false);
+            model.eye = Sr("Eye", model.transform); model.eye.sprite = Spr(); model.eyeClosedSprite = Spr();
+            model.dripParticle = Make("Drip", model.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            tub = Make("Tub").AddComponent<BathtubController>();
+            tub.candleLayers = new[] { 0, 1 }.Select(i => { var l = Make("L" + i, tub.transform).transform; Sr("C", l); Sr("C", l); return l; }).ToArray();
+            tub.bathWaterZone = Sr("Water", tub.transform, -1).transform;
+            Box(tub.bathWaterZone.GetComponent<SpriteRenderer>(), 1.5f);
+            page = Make("Page").AddComponent<BathPageManager>();
+            page.bgMusic = AudioClip.Create("bath_bg", 44100, 1, 44100, false);
+            page.preLoadTextures = new[] { "mess", "wet", "dry", "towel_on" }.Select(h => new Asset { path = Hair(h) }).ToArray();
+            page.modelController = model; page.bathtubController = tub;
+            var canvas = Make("Canvas", null, typeof(RectTransform));
+            canvas.transform.localScale = Vector3.one * 0.01f;
+            pane = (RectTransform)Make("Tools", canvas.transform, typeof(RectTransform)).transform;
+            view = Make("PageView", pane, typeof(RectTransform)).AddComponent<PageView>();
+            ((RectTransform)view.transform).sizeDelta = new Vector2(200, 200);
+            view.content = (RectTransform)Make("Content", view.transform, typeof(RectTransform)).transform;
+            view.content.sizeDelta = new Vector2(200, 200);
+            for (int i = 0; i < 5; i++) (pages[i] = Make("P" + i, view.content, typeof(RectTransform)).transform).localPosition = new Vector3(200 * i, 0);
+            block = Make("Block", pane, typeof(RectTransform));
+            var ui = page.uiController = canvas.AddComponent<BathPageUIController>();
+            ui.toolPageViewController = view.gameObject.AddComponent<PageViewController>();
+            ui.toolPageViewController.pageView = view;
+            ui.toolsPageView = pane; ui.pageContent = view.content; ui.pageViewTouchBlockLayer = (RectTransform)block.transform;
+            if (tools != null) tools();
+        }
+    }
+
+    T Tool<T>(int pg, params Collider2D[] cols) where T : CollisionTriggerTool
+    {
+        var go = Make(typeof(T).Name, pages[pg], typeof(RectTransform), typeof(Image));
+        go.transform.localPosition = new Vector3(0, -250);
+        var t = go.AddComponent<T>();
+        go.AddComponent<UGUIDrag>();
+        t.tool_default_Image = Make("Default", go.transform, typeof(Image)).GetComponent<Image>();
+        t.tool_default_Image.sprite = Spr();
+        t.tool_bottom_img = Make("Bottom", go.transform, typeof(Image)).GetComponent<Image>();
+        t.colliders = cols;
+        t.clickToolSoundPath = "Tools/click"; t.startDragSoundPath = "Tools/start";
+        t.dragingToolSoundPath = "Tools/drag"; t.endDragSoundPath = "Tools/end";
+        return t;
+    }
+
+    static int Count(string clip) { return Engine.Played.Count(p => p == clip); }
+    static bool Looping(string clip) { return GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PageLoadsItsAssetsThenRemovesTheOverlayAndSetsUpTheModel(bool preload)
+    {
+        var tex = new Texture2D(4, 4);
+        Engine.RegisterResource("Bath/rose", tex);
+        Build(() => page.preLoadTextures = preload ? page.preLoadTextures.Concat(new[] {
+            new Asset { path = "Bath/lush_bath_bomb_water1.png", type = BasePageManager.AssetType.Texture2D },
+            new Asset { path = "Bath/rose", folder = BasePageManager.AssetPath.Resources } }).ToArray() : null);
+        if (!preload) BasePageManager.cacheSprite[Hair("mess")] = Spr();
+        Engine.Step();
+        Assert.Equal(preload ? 0 : 1, Count("BathPage/bath_leadinline"));
+        Assert.Contains("bath_bg", Engine.Played);
+        Run(0.1f);
+        Assert.Equal(BasePageManager.cacheSprite[Hair("mess")], model.hair.sprite);
+        Assert.Equal(1, Count("BathPage/bath_leadinline"));
+        if (preload)
+        {
+            Assert.Equal(6, BasePageManager.cacheTexture2D.Count);
+            Assert.Equal(new[] { "Bath/rose", Hair("dry"), Hair("mess"), Hair("towel_on"), Hair("wet") }, BasePageManager.cacheSprite.Keys.OrderBy(k => k));
+            Assert.Equal(64, BasePageManager.cacheTexture2D[Hair("wet")].width);
+            Assert.Same(tex, BasePageManager.cacheSprite["Bath/rose"].texture);
+        }
+        Assert.True(overlay.group.alpha < 1);
+        Run(0.5f);
+        Assert.False(overlay);
+        UnityEngine.Object.Destroy(page.gameObject);
+        Engine.Step();
+        Assert.Empty(BasePageManager.cacheSprite);
+        Assert.Empty(BasePageManager.cacheTexture2D);
+        Assert.Equal(!preload, (bool)tex);
+    }
+
+    [Fact]
+    public void ToolPaneSlidesInAndASidewaysDragOnAToolTurnsThePage()
+    {
+        CleanTool a = null, b = null;
+        Build(() => { a = Tool<CleanTool>(0, Box(Sr("Leaf0", null), 1)); b = Tool<CleanTool>(1, Box(Sr("Leaf1", null), 1)); });
+        Run(0.5f);
+        Assert.Equal(new Vector2(568, 0), pane.anchoredPosition);
+        Run(0.5f);
+        Assert.InRange(pane.anchoredPosition.x, 260, 310);
+        Assert.True(block);
+        Run(0.6f);
+        Assert.Equal(Vector2.zero, pane.anchoredPosition);
+        Assert.False(block);
+        model.CloseEye();
+        Vector3 at = a.transform.position;
+        b.colliders[0].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+        Drag(a.gameObject, ToolAt, ToolAt - new Vector2(150, 0));
+        Run(0.6f);
+        Assert.Equal(1, view.currentPage);
+        Assert.Equal(-200, view.content.anchoredPosition.x, 1);
+        Assert.Equal(at - new Vector3(2, 0), a.transform.position);
+        Assert.Equal(0, Count("Tools/start"));
+        Assert.Equal(model.m_eyeOpenSprite, model.eye.sprite);
+        Assert.False(a.colliders[0].gameObject.activeSelf);
+        Assert.Equal(1, b.colliders[0].GetComponent<SpriteRenderer>().color.a);
+        model.ShowWetHair();
+        var steps = new[] { (2, Hair("mess"), 0.7f, 0f), (3, Hair("wet"), 0.7f, 0f), (4, Hair("wet"), 1f, -4f), (3, Hair("wet"), 0.7f, -1.2f) };
+        foreach (var (pg, hair, scale, mask) in steps)
+        {
+            view.GotoPage(pg, true);
+            Run(0.6f);
+            Assert.Equal(BasePageManager.cacheSprite[hair], model.hair.sprite);
+            Assert.Equal(scale, model.transform.localScale.x, 3);
+            Assert.Equal(mask, model.GetComponent<SpriteMask>().maskSize.y);
+        }
+    }
+}
