@@ -76,7 +76,7 @@ public class BathPageTests : GameTest
     }
 
     static int Count(string clip) { return Engine.Played.Count(p => p == clip); }
-    static bool Looping(string clip) { return GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+    static bool Looping(string clip) { return GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Any(s => s.clip != null && s.isPlaying && s.clip.name == clip); }
 
     [Theory]
     [InlineData(true)]
@@ -147,5 +147,102 @@ public class BathPageTests : GameTest
             Assert.Equal(scale, model.transform.localScale.x, 3);
             Assert.Equal(mask, model.GetComponent<SpriteMask>().maskSize.y);
         }
+    }
+
+    [Fact]
+    public void ClickJumpsTheToolAndAnUpwardDragTakesItUntilReleased()
+    {
+        CollisionTriggerTool t = null;
+        Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.dragingParticle = Make("Fx", t.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>(); });
+        Run(1.6f);
+        var log = "";
+        t.onToolClick.AddListener(() => log += "click ");
+        t.onToolStart.AddListener(() => log += "start ");
+        t.onToolEnd.AddListener(() => log += "end");
+        Sprite def = t.tool_default_Image.sprite;
+        Vector3 home = t.transform.position;
+        Click(t.gameObject);
+        Run(0.1f);
+        Assert.Equal(25, t.tool_default_Image.rectTransform.anchoredPosition.y, 0);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 300));
+        Assert.Equal(0, Count("Tools/start"));
+        Run(0.4f);
+        Assert.Equal(0, t.tool_default_Image.rectTransform.anchoredPosition.y, 3);
+        Assert.Equal(1, Count("Tools/click"));
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(100, 300), 5, false);
+        Assert.Equal(t.tool_used_sprite, t.tool_default_Image.sprite);
+        Assert.Equal(1, Count("Tools/start"));
+        Assert.True(Looping("Tools/drag"));
+        Assert.True(t.colliders[0].enabled);
+        Assert.True(t.dragingParticle.isPlaying);
+        Assert.Equal(home + new Vector3(0.8f, 2.4f), t.transform.position);
+        Run(0.5f);
+        Assert.Equal(0, t.tool_bottom_img.color.a);
+        Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(ToolAt, ToolAt + new Vector2(100, 300), Vector2.zero, true)));
+        Engine.Step();
+        Assert.Equal(1, Count("Tools/end"));
+        Assert.False(Looping("Tools/drag"));
+        Assert.False(t.colliders[0].enabled);
+        Assert.False(t.dragingParticle.isPlaying);
+        Assert.Equal(t.tool_used_sprite, t.tool_default_Image.sprite);
+        Run(0.3f);
+        Assert.Equal(home, t.transform.position);
+        Assert.Equal(def, t.tool_default_Image.sprite);
+        Run(0.5f);
+        Assert.Equal(1, t.tool_bottom_img.color.a);
+        Assert.Equal("click start end", log);
+    }
+
+    [Fact]
+    public void DraggedToolKeepsToItsZoneAndFlipsNearTheScreenEdge()
+    {
+        BaseTool t = null;
+        Build(() => { t = Tool<CollisionTriggerTool>(0); t.restrict = t.canEdgeFlip = true; });
+        Run(1.6f);
+        Engine.SetMouse(new Vector2(10, 700), true);
+        Drag(t.gameObject, ToolAt, new Vector2(10, 700), 5, false);
+        Assert.Equal(-3.84f, t.transform.position.x);
+        Assert.Equal(-1, t.tool_default_Image.transform.localScale.x);
+        Engine.SetMouse(new Vector2(1020, 100), true);
+        Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(ToolAt, new Vector2(1020, 100), new Vector2(1010, -600), true)));
+        Assert.Equal(new Vector3(3.84f, -3), t.transform.position);
+        Assert.Equal(1, t.tool_default_Image.transform.localScale.x);
+    }
+
+    [Fact]
+    public void CandlesGrowAndShrinkByLayerAndABathBombColoursTheWaterOnce()
+    {
+        BathWaterTool b1 = null, b2 = null;
+        Build(() => { b1 = Tool<BathWaterTool>(0, tub.bathWaterZone.GetComponent<Collider2D>()); b1.showWaterIndex = 1;
+            b2 = Tool<BathWaterTool>(1, b1.colliders); b2.showWaterIndex = 2; b2.transform.localPosition = new Vector3(-200, -250); });
+        Run(1.6f);
+        var candles = tub.candleLayers.Select(l => l.GetComponentsInChildren<SpriteRenderer>()).ToArray();
+        tub.ShowOrHideCandles(0);
+        Run(0.5f);
+        Assert.Equal(1, Count("Tools/candle_light"));
+        Assert.All(candles[0], c => Assert.Equal(Vector3.one, c.transform.localScale));
+        Assert.All(candles[1], c => Assert.Equal(Vector3.zero, c.transform.localScale));
+        tub.ShowOrHideCandles(0);
+        Run(0.5f);
+        Assert.Equal(1, Count("Tools/mask_pick"));
+        Assert.All(candles[0], c => Assert.Equal(Vector3.zero, c.transform.localScale));
+        var water = tub.bathWaterZone.GetComponent<SpriteRenderer>();
+        Func<int> voices = () => Count("BathPage/wow_stunning") + Count("BathPage/that's_a_special_one");
+        foreach (var (bomb, name, n) in new[] { (b1, "1", 1), (b1, "1", 1), (b2, "2", 2) })
+        {
+            Run(1.1f);
+            Sprite old = water.sprite;
+            Drag(bomb.gameObject, ToolAt, ToolAt + new Vector2(0, 200));
+            Engine.Step();
+            Assert.Equal("lush_bath_bomb_water" + name + ".png", water.sprite.texture.name);
+            Assert.Equal(n, voices());
+            Assert.Equal(name == "2", old is object && !old.texture);
+            Assert.False(bomb.GetTouchEnable());
+            Run(0.5f);
+            Assert.Equal(1, water.color.a);
+            Assert.True(bomb.GetTouchEnable());
+            Assert.Equal(new Vector3(0, -2.5f), bomb.transform.position);
+        }
+        Assert.Equal(3, Count("Tools/start"));
     }
 }
