@@ -38,7 +38,6 @@ public class BathPageTests : GameTest
             tub = Make("Tub").AddComponent<BathtubController>();
             tub.candleLayers = new[] { 0, 1 }.Select(i => { var l = Make("L" + i, tub.transform).transform; Sr("C", l); Sr("C", l); return l; }).ToArray();
             tub.bathWaterZone = Sr("Water", tub.transform, -1).transform;
-            Box(tub.bathWaterZone.GetComponent<SpriteRenderer>(), 1.5f);
             page = Make("Page").AddComponent<BathPageManager>();
             page.bgMusic = AudioClip.Create("bath_bg", 44100, 1, 44100, false);
             page.preLoadTextures = new[] { "mess", "wet", "dry", "towel_on" }.Select(h => new Asset { path = Hair(h) }).ToArray();
@@ -213,7 +212,7 @@ public class BathPageTests : GameTest
     public void CandlesGrowAndShrinkByLayerAndABathBombColoursTheWaterOnce()
     {
         BathWaterTool b1 = null, b2 = null;
-        Build(() => { b1 = Tool<BathWaterTool>(0, tub.bathWaterZone.GetComponent<Collider2D>()); b1.showWaterIndex = 1;
+        Build(() => { b1 = Tool<BathWaterTool>(0, Box(tub.bathWaterZone.GetComponent<SpriteRenderer>(), 1.5f)); b1.showWaterIndex = 1;
             b2 = Tool<BathWaterTool>(1, b1.colliders); b2.showWaterIndex = 2; b2.transform.localPosition = new Vector3(-200, -250); });
         Run(1.6f);
         var candles = tub.candleLayers.Select(l => l.GetComponentsInChildren<SpriteRenderer>()).ToArray();
@@ -244,5 +243,115 @@ public class BathPageTests : GameTest
             Assert.Equal(new Vector3(0, -2.5f), bomb.transform.position);
         }
         Assert.Equal(3, Count("Tools/start"));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CleanerSinksTheLeavesItPassesAndPageChangesResetThem(bool keep)
+    {
+        CleanTool t = null;
+        SpriteRenderer[] leaves = null;
+        Build(() => { leaves = new[] { Sr("LeafA", null, -0.9f), Sr("LeafB", null, 2) }; t = Tool<CleanTool>(0, leaves.Select(l => Box(l, 0.3f)).ToArray()); t.keepStatus = keep; });
+        Run(1.6f);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 200));
+        Run(1f);
+        Assert.InRange(leaves[0].color.a, 0.1f, 0.9f);
+        Assert.InRange(leaves[0].transform.localPosition.y, -5.9f, -2);
+        Assert.Equal(1, leaves[1].color.a);
+        Run(1.1f);
+        Assert.False(leaves[0].gameObject.activeSelf);
+        t.ResetStatus();
+        Run(0.6f);
+        Assert.Equal(keep, leaves[1].gameObject.activeSelf);
+        t.InitStatus();
+        Run(0.6f);
+        Assert.Equal(!keep, leaves[0].gameObject.activeSelf);
+        Assert.True(leaves[1].gameObject.activeSelf);
+        Assert.Equal(keep ? 0 : 1, leaves[0].color.a);
+        Assert.Equal(keep ? -5.9f : -0.9f, leaves[0].transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void TowelOverTheHeadPutsTheTowelHairOnAndStopsTheToolUntilReset()
+    {
+        ToweiTool t = null;
+        Build(() => t = Tool<ToweiTool>(0, Box(model.hair, 2)));
+        Run(1.6f);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400), 5, false);
+        Vector3 at = t.transform.position;
+        for (int i = 0; i < 70; i++)
+        {
+            Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(ToolAt, ToolAt + new Vector2(i, 400), new Vector2(1, 0), true)));
+            Engine.Step();
+        }
+        Assert.Equal(1, model.hair1.color.a);
+        Assert.Equal(at, t.transform.position);
+        Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(ToolAt, ToolAt, Vector2.zero, true)));
+        Assert.Equal(1, Count("BathPage/bath_after_towel"));
+        Assert.Equal(BasePageManager.cacheSprite[Hair("towel_on")], model.hair1.sprite);
+        Assert.Equal(1, model.hair1.color.a);
+        Assert.False(model.hair.gameObject.activeSelf);
+        Run(0.5f);
+        Assert.Equal(0, t.tool_default_Image.color.a);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400));
+        Assert.Equal(1, Count("Tools/start"));
+        t.ResetStatus();
+        Assert.Equal(1, t.tool_default_Image.color.a);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 100));
+        Assert.Equal(2, Count("Tools/start"));
+    }
+
+    [Fact]
+    public void ReplaceToolGoesBackOnAHitAndDragsAgainOnceBack()
+    {
+        CollisionReplaceTool t = null;
+        Build(() => t = Tool<CollisionReplaceTool>(0, Box(model.hair, 2)));
+        Run(1.6f);
+        int hits = 0;
+        t.onHoverCollisionsEvt.AddListener(() => hits++);
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400), 5, false);
+        Assert.Equal(1, hits);
+        Assert.Equal(1, Count("Tools/end"));
+        Assert.False(t.GetTouchEnable());
+        Run(0.35f);
+        Assert.Equal(new Vector3(0, -2.5f), t.transform.position);
+        Assert.True(t.GetTouchEnable());
+        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400));
+        Assert.Equal(2, hits);
+    }
+
+    [Fact]
+    public void ModelCrossFadesHairFromTheCacheAndDropsAVoiceWhileOneIsPlaying()
+    {
+        Build();
+        Run(0.1f);
+        model.PlayModelSound("BathPage/dropped");
+        Run(1f);
+        model.ShowWetHair();
+        var clone = GameObject.Find("Hair(Clone)").GetComponent<SpriteRenderer>();
+        Assert.Equal(BasePageManager.cacheSprite[Hair("mess")], clone.sprite);
+        Assert.Equal(0, model.hair.color.a);
+        Run(0.6f);
+        Assert.False(clone);
+        Assert.Equal(1, model.hair.color.a);
+        model.ShowTowei();
+        Run(0.6f);
+        foreach (var (show, hair) in new (Action, string)[] { (model.ShowDryHair, "wet"), (model.ShowMessHair, "mess"), (model.ShowDryHair, "dry") })
+        {
+            show();
+            Run(0.6f);
+            Assert.Equal(BasePageManager.cacheSprite[Hair(hair)], model.hair.sprite);
+            Assert.Equal(hair != "wet", model.hair.gameObject.activeSelf && !model.hair1.gameObject.activeSelf);
+        }
+        model.PlayWaterDrip();
+        Assert.True(model.dripParticle.isPlaying);
+        model.StopWaterDrip();
+        Assert.False(model.dripParticle.isPlaying);
+        model.CloseEye();
+        Assert.Equal(model.eyeClosedSprite, model.eye.sprite);
+        model.OpenEye();
+        Assert.Equal(model.m_eyeOpenSprite, model.eye.sprite);
+        Assert.Equal(new[] { "BathPage/bath_leadinline", "BathPage/bath_after_towel", "Model/spa_more_water" }, Engine.Played.Where(p => p.Contains("/")));
     }
 }

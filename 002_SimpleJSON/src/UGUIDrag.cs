@@ -80,7 +80,8 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!m_isDragging)
+        //canDrag关闭后停在原处，不再跟随
+        if (!m_isDragging || !canDrag)
         {
             return;
         }
