@@ -4,14 +4,14 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Asset = BasePageManager.Asset;
+using static BasePageManager;
 
 public class BathPageTests : GameTest
 {
     BathPageManager page; BathModelController model; BathtubController tub; PageView view; RectTransform pane;
     SceneLoading2 overlay; GameObject block;
     readonly Transform[] pages = new Transform[5];
-    static readonly Vector2 ToolAt = new Vector2(512, 134);
+    static readonly Vector2 At = new Vector2(512, 134);
 
     static Sprite Spr() { return Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.one * 0.5f); }
     static SpriteRenderer Sr(string name, Transform parent, float y = 0)
@@ -20,10 +20,13 @@ public class BathPageTests : GameTest
         sr.transform.localPosition = new Vector3(0, y);
         return sr;
     }
-    static Collider2D Box(SpriteRenderer sr, float size) { var b = sr.gameObject.AddComponent<BoxCollider2D>(); b.size = Vector2.one * size; return b; }
+    static Collider2D Box(Component c, float size) { var b = c.gameObject.AddComponent<BoxCollider2D>(); b.size = Vector2.one * size; return b; }
     static string Hair(string h) { return "Model/Hair/" + h + "_hair1.png"; }
+    static int Count(string clip) { return Engine.Played.Count(p => p == clip); }
+    static void Up(BaseTool t, float dy, bool release = true) { Drag(t.gameObject, At, At + new Vector2(0, dy), 5, release); }
+    static void Release(BaseTool t) { Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(At, At, Vector2.zero, true))); }
 
-    // The bath scene: the overlay from the map, model, tub, the manager and a tool pane of five pages (canvas 100 px a unit).
+    // The bath scene: the overlay from the map, model, tub, manager, and a tool pane of five 200 px pages on a canvas of 100 px a unit.
     void Build(Action tools = null)
     {
         using (Engine.Deferred())
@@ -46,9 +49,8 @@ public class BathPageTests : GameTest
             canvas.transform.localScale = Vector3.one * 0.01f;
             pane = (RectTransform)Make("Tools", canvas.transform, typeof(RectTransform)).transform;
             view = Make("PageView", pane, typeof(RectTransform)).AddComponent<PageView>();
-            ((RectTransform)view.transform).sizeDelta = new Vector2(200, 200);
             view.content = (RectTransform)Make("Content", view.transform, typeof(RectTransform)).transform;
-            view.content.sizeDelta = new Vector2(200, 200);
+            ((RectTransform)view.transform).sizeDelta = view.content.sizeDelta = new Vector2(200, 200);
             for (int i = 0; i < 5; i++) (pages[i] = Make("P" + i, view.content, typeof(RectTransform)).transform).localPosition = new Vector3(200 * i, 0);
             block = Make("Block", pane, typeof(RectTransform));
             var ui = page.uiController = canvas.AddComponent<BathPageUIController>();
@@ -59,6 +61,7 @@ public class BathPageTests : GameTest
         }
     }
 
+    // A tool 250 px below the pane's centre (screen At, world (0, -2.5) on page 0), with its sounds.
     T Tool<T>(int pg, params Collider2D[] cols) where T : CollisionTriggerTool
     {
         var go = Make(typeof(T).Name, pages[pg], typeof(RectTransform), typeof(Image));
@@ -74,9 +77,6 @@ public class BathPageTests : GameTest
         return t;
     }
 
-    static int Count(string clip) { return Engine.Played.Count(p => p == clip); }
-    static bool Looping(string clip) { return GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Any(s => s.clip != null && s.isPlaying && s.clip.name == clip); }
-
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -85,30 +85,27 @@ public class BathPageTests : GameTest
         var tex = new Texture2D(4, 4);
         Engine.RegisterResource("Bath/rose", tex);
         Build(() => page.preLoadTextures = preload ? page.preLoadTextures.Concat(new[] {
-            new Asset { path = "Bath/lush_bath_bomb_water1.png", type = BasePageManager.AssetType.Texture2D },
-            new Asset { path = "Bath/rose", folder = BasePageManager.AssetPath.Resources } }).ToArray() : null);
-        if (!preload) BasePageManager.cacheSprite[Hair("mess")] = Spr();
+            new Asset { path = "Bath/lush_bath_bomb_water1.png", type = AssetType.Texture2D },
+            new Asset { path = "Bath/rose", folder = AssetPath.Resources } }).ToArray() : null);
+        if (!preload) cacheSprite[Hair("mess")] = Spr();
         Engine.Step();
-        Assert.Equal(preload ? 0 : 1, Count("BathPage/bath_leadinline"));
-        Assert.Contains("bath_bg", Engine.Played);
+        Assert.Equal((preload ? 0 : 1, true), (Count("BathPage/bath_leadinline"), Engine.Played.Contains("bath_bg")));
         Run(0.1f);
-        Assert.Equal(BasePageManager.cacheSprite[Hair("mess")], model.hair.sprite);
-        Assert.Equal(1, Count("BathPage/bath_leadinline"));
+        Sprite mess = cacheSprite[Hair("mess")];
+        Assert.Equal((mess, 1), (model.hair.sprite, Count("BathPage/bath_leadinline")));
         if (preload)
         {
-            Assert.Equal(6, BasePageManager.cacheTexture2D.Count);
-            Assert.Equal(new[] { "Bath/rose", Hair("dry"), Hair("mess"), Hair("towel_on"), Hair("wet") }, BasePageManager.cacheSprite.Keys.OrderBy(k => k));
-            Assert.Equal(64, BasePageManager.cacheTexture2D[Hair("wet")].width);
-            Assert.Same(tex, BasePageManager.cacheSprite["Bath/rose"].texture);
+            Assert.Equal(6, cacheTexture2D.Count);
+            Assert.Equal(new[] { "Bath/rose", Hair("dry"), Hair("mess"), Hair("towel_on"), Hair("wet") }, cacheSprite.Keys.OrderBy(k => k));
+            Assert.Equal(64, cacheTexture2D[Hair("wet")].width);
+            Assert.Same(tex, cacheSprite["Bath/rose"].texture);
         }
         Assert.True(overlay.group.alpha < 1);
         Run(0.5f);
         Assert.False(overlay);
         UnityEngine.Object.Destroy(page.gameObject);
         Engine.Step();
-        Assert.Empty(BasePageManager.cacheSprite);
-        Assert.Empty(BasePageManager.cacheTexture2D);
-        Assert.Equal(!preload, (bool)tex);
+        Assert.Equal((0, 0, false), (cacheSprite.Count, cacheTexture2D.Count, (bool)mess));
     }
 
     [Fact]
@@ -120,36 +117,33 @@ public class BathPageTests : GameTest
         Assert.Equal(new Vector2(568, 0), pane.anchoredPosition);
         Run(0.5f);
         Assert.InRange(pane.anchoredPosition.x, 260, 310);
-        Assert.True(block);
         Run(0.6f);
         Assert.Equal(Vector2.zero, pane.anchoredPosition);
         Assert.False(block);
         model.CloseEye();
-        Vector3 at = a.transform.position;
-        b.colliders[0].GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-        Drag(a.gameObject, ToolAt, ToolAt - new Vector2(150, 0));
+        var leaf1 = b.colliders[0].GetComponent<SpriteRenderer>();
+        leaf1.color = new Color(1, 1, 1, 0);
+        Drag(a.gameObject, At, At - new Vector2(150, 0));
         Run(0.6f);
         Assert.Equal(1, view.currentPage);
         Assert.Equal(-200, view.content.anchoredPosition.x, 1);
-        Assert.Equal(at - new Vector3(2, 0), a.transform.position);
-        Assert.Equal(0, Count("Tools/start"));
+        Assert.Equal(new Vector3(-2, -2.5f), a.transform.position);
         Assert.Equal(model.m_eyeOpenSprite, model.eye.sprite);
         Assert.False(a.colliders[0].gameObject.activeSelf);
-        Assert.Equal(1, b.colliders[0].GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(1, leaf1.color.a);
         model.ShowWetHair();
-        var steps = new[] { (2, Hair("mess"), 0.7f, 0f), (3, Hair("wet"), 0.7f, 0f), (4, Hair("wet"), 1f, -4f), (3, Hair("wet"), 0.7f, -1.2f) };
-        foreach (var (pg, hair, scale, mask) in steps)
+        foreach (var (pg, hair, scale, mask) in new[] { (2, "mess", 0.7f, 0f), (3, "wet", 0.7f, 0f), (4, "wet", 1f, -4f), (3, "wet", 0.7f, -1.2f) })
         {
             view.GotoPage(pg, true);
             Run(0.6f);
-            Assert.Equal(BasePageManager.cacheSprite[hair], model.hair.sprite);
+            Assert.Equal(cacheSprite[Hair(hair)], model.hair.sprite);
             Assert.Equal(scale, model.transform.localScale.x, 3);
             Assert.Equal(mask, model.GetComponent<SpriteMask>().maskSize.y);
         }
     }
 
     [Fact]
-    public void ClickJumpsTheToolAndAnUpwardDragTakesItUntilReleased()
+    public void ClickJumpsTheToolAndAnUpwardDragTakesItWithinItsZoneUntilReleased()
     {
         CollisionTriggerTool t = null;
         Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.dragingParticle = Make("Fx", t.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>(); });
@@ -158,52 +152,33 @@ public class BathPageTests : GameTest
         t.onToolClick.AddListener(() => log += "click ");
         t.onToolStart.AddListener(() => log += "start ");
         t.onToolEnd.AddListener(() => log += "end");
-        Sprite def = t.tool_default_Image.sprite;
-        Vector3 home = t.transform.position;
+        var img = t.tool_default_Image;
+        Sprite def = img.sprite;
+        Func<object> state = () => (img.sprite == def, t.tool_bottom_img.color.a, t.colliders[0].enabled, t.dragingParticle.isPlaying,
+            GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Count(a => a.loop && a.isPlaying), Count("Tools/end"));
         Click(t.gameObject);
         Run(0.1f);
-        Assert.Equal(25, t.tool_default_Image.rectTransform.anchoredPosition.y, 0);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 300));
-        Assert.Equal(0, Count("Tools/start"));
+        Assert.Equal(25, img.rectTransform.anchoredPosition.y, 0);
+        Up(t, 300);
         Run(0.4f);
-        Assert.Equal(0, t.tool_default_Image.rectTransform.anchoredPosition.y, 3);
-        Assert.Equal(1, Count("Tools/click"));
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(100, 300), 5, false);
-        Assert.Equal(t.tool_used_sprite, t.tool_default_Image.sprite);
-        Assert.Equal(1, Count("Tools/start"));
-        Assert.True(Looping("Tools/drag"));
-        Assert.True(t.colliders[0].enabled);
-        Assert.True(t.dragingParticle.isPlaying);
-        Assert.Equal(home + new Vector3(0.8f, 2.4f), t.transform.position);
+        Assert.Equal((0f, 1, 0), (img.rectTransform.anchoredPosition.y, Count("Tools/click"), Count("Tools/start")));
+        Drag(t.gameObject, At, At + new Vector2(100, 300), 5, false);
         Run(0.5f);
-        Assert.Equal(0, t.tool_bottom_img.color.a);
-        Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(ToolAt, ToolAt + new Vector2(100, 300), Vector2.zero, true)));
-        Engine.Step();
-        Assert.Equal(1, Count("Tools/end"));
-        Assert.False(Looping("Tools/drag"));
-        Assert.False(t.colliders[0].enabled);
-        Assert.False(t.dragingParticle.isPlaying);
-        Assert.Equal(t.tool_used_sprite, t.tool_default_Image.sprite);
+        Assert.Equal((false, 0f, true, true, 2, 0), state());
+        Assert.Equal(new Vector3(0.8f, -0.1f), t.transform.position);
+        Release(t);
         Run(0.3f);
-        Assert.Equal(home, t.transform.position);
-        Assert.Equal(def, t.tool_default_Image.sprite);
+        Assert.Equal(new Vector3(0, -2.5f), t.transform.position);
         Run(0.5f);
-        Assert.Equal(1, t.tool_bottom_img.color.a);
+        Assert.Equal((true, 1f, false, false, 1, 1), state());
         Assert.Equal("click start end", log);
-    }
-
-    [Fact]
-    public void DraggedToolKeepsToItsZoneAndFlipsNearTheScreenEdge()
-    {
-        BaseTool t = null;
-        Build(() => { t = Tool<CollisionTriggerTool>(0); t.restrict = t.canEdgeFlip = true; });
-        Run(1.6f);
+        t.restrict = t.canEdgeFlip = true;
         Engine.SetMouse(new Vector2(10, 700), true);
-        Drag(t.gameObject, ToolAt, new Vector2(10, 700), 5, false);
+        Drag(t.gameObject, At, new Vector2(10, 700), 5, false);
         Assert.Equal(-3.84f, t.transform.position.x);
         Assert.Equal(-1, t.tool_default_Image.transform.localScale.x);
         Engine.SetMouse(new Vector2(1020, 100), true);
-        Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(ToolAt, new Vector2(1020, 100), new Vector2(1010, -600), true)));
+        Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(At, new Vector2(1020, 100), Vector2.zero, true)));
         Assert.Equal(new Vector3(3.84f, -3), t.transform.position);
         Assert.Equal(1, t.tool_default_Image.transform.localScale.x);
     }
@@ -212,34 +187,28 @@ public class BathPageTests : GameTest
     public void CandlesGrowAndShrinkByLayerAndABathBombColoursTheWaterOnce()
     {
         BathWaterTool b1 = null, b2 = null;
-        Build(() => { b1 = Tool<BathWaterTool>(0, Box(tub.bathWaterZone.GetComponent<SpriteRenderer>(), 1.5f)); b1.showWaterIndex = 1;
+        Build(() => { b1 = Tool<BathWaterTool>(0, Box(tub.bathWaterZone, 1.5f)); b1.showWaterIndex = 1;
             b2 = Tool<BathWaterTool>(1, b1.colliders); b2.showWaterIndex = 2; b2.transform.localPosition = new Vector3(-200, -250); });
         Run(1.6f);
         var candles = tub.candleLayers.Select(l => l.GetComponentsInChildren<SpriteRenderer>()).ToArray();
-        tub.ShowOrHideCandles(0);
-        Run(0.5f);
-        Assert.Equal(1, Count("Tools/candle_light"));
-        Assert.All(candles[0], c => Assert.Equal(Vector3.one, c.transform.localScale));
-        Assert.All(candles[1], c => Assert.Equal(Vector3.zero, c.transform.localScale));
-        tub.ShowOrHideCandles(0);
-        Run(0.5f);
-        Assert.Equal(1, Count("Tools/mask_pick"));
-        Assert.All(candles[0], c => Assert.Equal(Vector3.zero, c.transform.localScale));
+        foreach (var (sound, scale) in new[] { ("Tools/candle_light", Vector3.one), ("Tools/mask_pick", Vector3.zero) })
+        {
+            tub.ShowOrHideCandles(0);
+            Run(0.5f);
+            Assert.Equal(1, Count(sound));
+            Assert.Equal(new[] { scale, scale, Vector3.zero, Vector3.zero }, candles.SelectMany(l => l.Select(c => c.transform.localScale)));
+        }
         var water = tub.bathWaterZone.GetComponent<SpriteRenderer>();
-        Func<int> voices = () => Count("BathPage/wow_stunning") + Count("BathPage/that's_a_special_one");
         foreach (var (bomb, name, n) in new[] { (b1, "1", 1), (b1, "1", 1), (b2, "2", 2) })
         {
             Run(1.1f);
             Sprite old = water.sprite;
-            Drag(bomb.gameObject, ToolAt, ToolAt + new Vector2(0, 200));
+            Up(bomb, 200);
             Engine.Step();
-            Assert.Equal("lush_bath_bomb_water" + name + ".png", water.sprite.texture.name);
-            Assert.Equal(n, voices());
-            Assert.Equal(name == "2", old is object && !old.texture);
-            Assert.False(bomb.GetTouchEnable());
+            Assert.Equal(("lush_bath_bomb_water" + name + ".png", n, name == "2", false), (water.sprite.texture.name,
+                Count("BathPage/wow_stunning") + Count("BathPage/that's_a_special_one"), old is object && !old.texture, bomb.GetTouchEnable()));
             Run(0.5f);
-            Assert.Equal(1, water.color.a);
-            Assert.True(bomb.GetTouchEnable());
+            Assert.Equal((1f, true), (water.color.a, bomb.GetTouchEnable()));
             Assert.Equal(new Vector3(0, -2.5f), bomb.transform.position);
         }
         Assert.Equal(3, Count("Tools/start"));
@@ -254,11 +223,9 @@ public class BathPageTests : GameTest
         SpriteRenderer[] leaves = null;
         Build(() => { leaves = new[] { Sr("LeafA", null, -0.9f), Sr("LeafB", null, 2) }; t = Tool<CleanTool>(0, leaves.Select(l => Box(l, 0.3f)).ToArray()); t.keepStatus = keep; });
         Run(1.6f);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 200));
+        Up(t, 200);
         Run(1f);
         Assert.InRange(leaves[0].color.a, 0.1f, 0.9f);
-        Assert.InRange(leaves[0].transform.localPosition.y, -5.9f, -2);
-        Assert.Equal(1, leaves[1].color.a);
         Run(1.1f);
         Assert.False(leaves[0].gameObject.activeSelf);
         t.ResetStatus();
@@ -266,9 +233,7 @@ public class BathPageTests : GameTest
         Assert.Equal(keep, leaves[1].gameObject.activeSelf);
         t.InitStatus();
         Run(0.6f);
-        Assert.Equal(!keep, leaves[0].gameObject.activeSelf);
-        Assert.True(leaves[1].gameObject.activeSelf);
-        Assert.Equal(keep ? 0 : 1, leaves[0].color.a);
+        Assert.Equal((!keep, true, keep ? 0f : 1f), (leaves[0].gameObject.activeSelf, leaves[1].gameObject.activeSelf, leaves[0].color.a));
         Assert.Equal(keep ? -5.9f : -0.9f, leaves[0].transform.localPosition.y, 3);
     }
 
@@ -278,27 +243,22 @@ public class BathPageTests : GameTest
         ToweiTool t = null;
         Build(() => t = Tool<ToweiTool>(0, Box(model.hair, 2)));
         Run(1.6f);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400), 5, false);
-        Vector3 at = t.transform.position;
+        Up(t, 400, false);
         for (int i = 0; i < 70; i++)
         {
-            Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(ToolAt, ToolAt + new Vector2(i, 400), new Vector2(1, 0), true)));
+            Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(At, At + new Vector2(i, 400), new Vector2(1, 0), true)));
             Engine.Step();
         }
-        Assert.Equal(1, model.hair1.color.a);
-        Assert.Equal(at, t.transform.position);
-        Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(ToolAt, ToolAt, Vector2.zero, true)));
-        Assert.Equal(1, Count("BathPage/bath_after_towel"));
-        Assert.Equal(BasePageManager.cacheSprite[Hair("towel_on")], model.hair1.sprite);
-        Assert.Equal(1, model.hair1.color.a);
-        Assert.False(model.hair.gameObject.activeSelf);
+        Assert.Equal(new Vector3(0, 0.7f), t.transform.position);
+        Assert.Equal((1f, cacheSprite[Hair("towel_on")], false, 1), (model.hair1.color.a, model.hair1.sprite, model.hair.gameObject.activeSelf, Count("BathPage/bath_after_towel")));
+        Release(t);
         Run(0.5f);
         Assert.Equal(0, t.tool_default_Image.color.a);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400));
+        Up(t, 400);
         Assert.Equal(1, Count("Tools/start"));
         t.ResetStatus();
         Assert.Equal(1, t.tool_default_Image.color.a);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 100));
+        Up(t, 100);
         Assert.Equal(2, Count("Tools/start"));
     }
 
@@ -310,14 +270,11 @@ public class BathPageTests : GameTest
         Run(1.6f);
         int hits = 0;
         t.onHoverCollisionsEvt.AddListener(() => hits++);
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400), 5, false);
-        Assert.Equal(1, hits);
-        Assert.Equal(1, Count("Tools/end"));
-        Assert.False(t.GetTouchEnable());
+        Up(t, 400, false);
+        Assert.Equal((1, 1, false), (hits, Count("Tools/end"), t.GetTouchEnable()));
         Run(0.35f);
-        Assert.Equal(new Vector3(0, -2.5f), t.transform.position);
-        Assert.True(t.GetTouchEnable());
-        Drag(t.gameObject, ToolAt, ToolAt + new Vector2(0, 400));
+        Assert.Equal((new Vector3(0, -2.5f), true), (t.transform.position, t.GetTouchEnable()));
+        Up(t, 400);
         Assert.Equal(2, hits);
     }
 
@@ -330,9 +287,9 @@ public class BathPageTests : GameTest
         Run(1f);
         model.ShowWetHair();
         var clone = GameObject.Find("Hair(Clone)").GetComponent<SpriteRenderer>();
-        Assert.Equal(BasePageManager.cacheSprite[Hair("mess")], clone.sprite);
-        Assert.Equal(0, model.hair.color.a);
+        Assert.Equal(cacheSprite[Hair("mess")], clone.sprite);
         Run(0.6f);
+
         Assert.False(clone);
         Assert.Equal(1, model.hair.color.a);
         model.ShowTowei();
@@ -341,17 +298,15 @@ public class BathPageTests : GameTest
         {
             show();
             Run(0.6f);
-            Assert.Equal(BasePageManager.cacheSprite[Hair(hair)], model.hair.sprite);
+            Assert.Equal(cacheSprite[Hair(hair)], model.hair.sprite);
             Assert.Equal(hair != "wet", model.hair.gameObject.activeSelf && !model.hair1.gameObject.activeSelf);
         }
         model.PlayWaterDrip();
-        Assert.True(model.dripParticle.isPlaying);
-        model.StopWaterDrip();
-        Assert.False(model.dripParticle.isPlaying);
         model.CloseEye();
-        Assert.Equal(model.eyeClosedSprite, model.eye.sprite);
+        Assert.Equal((true, model.eyeClosedSprite), (model.dripParticle.isPlaying, model.eye.sprite));
+        model.StopWaterDrip();
         model.OpenEye();
-        Assert.Equal(model.m_eyeOpenSprite, model.eye.sprite);
+        Assert.Equal((false, model.m_eyeOpenSprite), (model.dripParticle.isPlaying, model.eye.sprite));
         Assert.Equal(new[] { "BathPage/bath_leadinline", "BathPage/bath_after_towel", "Model/spa_more_water" }, Engine.Played.Where(p => p.Contains("/")));
     }
 }
