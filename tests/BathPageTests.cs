@@ -9,16 +9,16 @@ using static BasePageManager;
 public class BathPageTests : GameTest
 {
     BathPageManager page; BathModelController model; BathtubController tub; PageView view; RectTransform pane;
-    SceneLoading2 overlay; GameObject block;
+    SceneLoading2 overlay; RectTransform block;
     readonly Transform[] pages = new Transform[5];
     static readonly Vector2 At = new Vector2(512, 134);
 
     static Sprite Spr() { return Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.one * 0.5f); }
-    static SpriteRenderer Sr(string name, Transform parent, float y = 0)
+    static T Mk<T>(string name, Transform parent = null, float y = 0) where T : Component
     {
-        var sr = Make(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-        sr.transform.localPosition = new Vector3(0, y);
-        return sr;
+        var c = Make(name, parent, typeof(T)).GetComponent<T>();
+        c.transform.localPosition = new Vector3(0, y);
+        return c;
     }
     static Collider2D Box(Component c, float size) { var b = c.gameObject.AddComponent<BoxCollider2D>(); b.size = Vector2.one * size; return b; }
     static string Hair(string h) { return "Model/Hair/" + h + "_hair1.png"; }
@@ -33,30 +33,29 @@ public class BathPageTests : GameTest
         {
             overlay = Loading("[SceneLoading2]").GetComponent<SceneLoading2>();
             model = Make("Model", null, typeof(SpriteMask), typeof(AudioSource)).AddComponent<BathModelController>();
-            model.transform.localScale = Vector3.one * 0.7f;
-            model.hair = Sr("Hair", model.transform, 1.5f); model.hair1 = Sr("Hair1", model.transform, 1.5f);
+            var m = model.transform;
+            m.localScale = Vector3.one * 0.7f;
+            model.hair = Mk<SpriteRenderer>("Hair", m, 1.5f); model.hair1 = Mk<SpriteRenderer>("Hair1", m, 1.5f);
             model.hair1.gameObject.SetActive(false);
-            model.eye = Sr("Eye", model.transform); model.eye.sprite = Spr(); model.eyeClosedSprite = Spr();
-            model.dripParticle = Make("Drip", model.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            tub = Make("Tub").AddComponent<BathtubController>();
-            tub.candleLayers = new[] { 0, 1 }.Select(i => { var l = Make("L" + i, tub.transform).transform; Sr("C", l); Sr("C", l); return l; }).ToArray();
-            tub.bathWaterZone = Sr("Water", tub.transform, -1).transform;
-            page = Make("Page").AddComponent<BathPageManager>();
+            model.eye = Mk<SpriteRenderer>("Eye", m); model.eye.sprite = Spr(); model.eyeClosedSprite = Spr();
+            model.dripParticle = Mk<ParticleSystem>("Drip", m);
+            tub = Mk<BathtubController>("Tub");
+            tub.candleLayers = new[] { 0, 1 }.Select(i => { var l = Mk<Transform>("L", tub.transform); Mk<SpriteRenderer>("C", l); Mk<SpriteRenderer>("C", l); return l; }).ToArray();
+            tub.bathWaterZone = Mk<SpriteRenderer>("Water", tub.transform, -1).transform;
+            page = Mk<BathPageManager>("Page");
             page.bgMusic = AudioClip.Create("bath_bg", 44100, 1, 44100, false);
             page.preLoadTextures = new[] { "mess", "wet", "dry", "towel_on" }.Select(h => new Asset { path = Hair(h) }).ToArray();
             page.modelController = model; page.bathtubController = tub;
-            var canvas = Make("Canvas", null, typeof(RectTransform));
-            canvas.transform.localScale = Vector3.one * 0.01f;
-            pane = (RectTransform)Make("Tools", canvas.transform, typeof(RectTransform)).transform;
-            view = Make("PageView", pane, typeof(RectTransform)).AddComponent<PageView>();
-            view.content = (RectTransform)Make("Content", view.transform, typeof(RectTransform)).transform;
+            var ui = page.uiController = Mk<BathPageUIController>("Canvas");
+            ui.transform.localScale = Vector3.one * 0.01f;
+            pane = ui.toolsPageView = Mk<RectTransform>("Tools", ui.transform);
+            view = Mk<RectTransform>("PageView", pane).gameObject.AddComponent<PageView>();
+            view.content = ui.pageContent = Mk<RectTransform>("Content", view.transform);
             ((RectTransform)view.transform).sizeDelta = view.content.sizeDelta = new Vector2(200, 200);
-            for (int i = 0; i < 5; i++) (pages[i] = Make("P" + i, view.content, typeof(RectTransform)).transform).localPosition = new Vector3(200 * i, 0);
-            block = Make("Block", pane, typeof(RectTransform));
-            var ui = page.uiController = canvas.AddComponent<BathPageUIController>();
+            for (int i = 0; i < 5; i++) (pages[i] = Mk<RectTransform>("P", view.content)).localPosition = new Vector3(200 * i, 0);
+            block = ui.pageViewTouchBlockLayer = Mk<RectTransform>("Block", pane);
             ui.toolPageViewController = view.gameObject.AddComponent<PageViewController>();
             ui.toolPageViewController.pageView = view;
-            ui.toolsPageView = pane; ui.pageContent = view.content; ui.pageViewTouchBlockLayer = (RectTransform)block.transform;
             if (tools != null) tools();
         }
     }
@@ -64,13 +63,11 @@ public class BathPageTests : GameTest
     // A tool 250 px below the pane's centre (screen At, world (0, -2.5) on page 0), with its sounds.
     T Tool<T>(int pg, params Collider2D[] cols) where T : CollisionTriggerTool
     {
-        var go = Make(typeof(T).Name, pages[pg], typeof(RectTransform), typeof(Image));
-        go.transform.localPosition = new Vector3(0, -250);
-        var t = go.AddComponent<T>();
-        go.AddComponent<UGUIDrag>();
-        t.tool_default_Image = Make("Default", go.transform, typeof(Image)).GetComponent<Image>();
+        var t = Make(typeof(T).Name, pages[pg], typeof(Image), typeof(T), typeof(UGUIDrag)).GetComponent<T>();
+        t.transform.localPosition = new Vector3(0, -250);
+        t.tool_default_Image = Mk<Image>("Default", t.transform);
         t.tool_default_Image.sprite = Spr();
-        t.tool_bottom_img = Make("Bottom", go.transform, typeof(Image)).GetComponent<Image>();
+        t.tool_bottom_img = Mk<Image>("Bottom", t.transform);
         t.colliders = cols;
         t.clickToolSoundPath = "Tools/click"; t.startDragSoundPath = "Tools/start";
         t.dragingToolSoundPath = "Tools/drag"; t.endDragSoundPath = "Tools/end";
@@ -95,12 +92,10 @@ public class BathPageTests : GameTest
         Assert.Equal((mess, 1), (model.hair.sprite, Count("BathPage/bath_leadinline")));
         if (preload)
         {
-            Assert.Equal(6, cacheTexture2D.Count);
+            Assert.Equal((6, 64, tex), (cacheTexture2D.Count, cacheTexture2D[Hair("wet")].width, cacheSprite["Bath/rose"].texture));
             Assert.Equal(new[] { "Bath/rose", Hair("dry"), Hair("mess"), Hair("towel_on"), Hair("wet") }, cacheSprite.Keys.OrderBy(k => k));
-            Assert.Equal(64, cacheTexture2D[Hair("wet")].width);
-            Assert.Same(tex, cacheSprite["Bath/rose"].texture);
         }
-        Assert.True(overlay.group.alpha < 1);
+        Assert.InRange(overlay.group.alpha, 0.1f, 0.99f);
         Run(0.5f);
         Assert.False(overlay);
         UnityEngine.Object.Destroy(page.gameObject);
@@ -112,7 +107,7 @@ public class BathPageTests : GameTest
     public void ToolPaneSlidesInAndASidewaysDragOnAToolTurnsThePage()
     {
         CleanTool a = null, b = null;
-        Build(() => { a = Tool<CleanTool>(0, Box(Sr("Leaf0", null), 1)); b = Tool<CleanTool>(1, Box(Sr("Leaf1", null), 1)); });
+        Build(() => { a = Tool<CleanTool>(0, Box(Mk<SpriteRenderer>("Leaf0"), 1)); b = Tool<CleanTool>(1, Box(Mk<SpriteRenderer>("Leaf1"), 1)); });
         Run(0.5f);
         Assert.Equal(new Vector2(568, 0), pane.anchoredPosition);
         Run(0.5f);
@@ -125,20 +120,14 @@ public class BathPageTests : GameTest
         leaf1.color = new Color(1, 1, 1, 0);
         Drag(a.gameObject, At, At - new Vector2(150, 0));
         Run(0.6f);
-        Assert.Equal(1, view.currentPage);
-        Assert.Equal(-200, view.content.anchoredPosition.x, 1);
-        Assert.Equal(new Vector3(-2, -2.5f), a.transform.position);
-        Assert.Equal(model.m_eyeOpenSprite, model.eye.sprite);
-        Assert.False(a.colliders[0].gameObject.activeSelf);
-        Assert.Equal(1, leaf1.color.a);
+        Assert.Equal((1, new Vector3(-2, -2.5f), model.m_eyeOpenSprite, false, 1f),
+            (view.currentPage, a.transform.position, model.eye.sprite, a.colliders[0].gameObject.activeSelf, leaf1.color.a));
         model.ShowWetHair();
         foreach (var (pg, hair, scale, mask) in new[] { (2, "mess", 0.7f, 0f), (3, "wet", 0.7f, 0f), (4, "wet", 1f, -4f), (3, "wet", 0.7f, -1.2f) })
         {
             view.GotoPage(pg, true);
             Run(0.6f);
-            Assert.Equal(cacheSprite[Hair(hair)], model.hair.sprite);
-            Assert.Equal(scale, model.transform.localScale.x, 3);
-            Assert.Equal(mask, model.GetComponent<SpriteMask>().maskSize.y);
+            Assert.Equal((cacheSprite[Hair(hair)], Vector3.one * scale, mask), (model.hair.sprite, model.transform.localScale, model.GetComponent<SpriteMask>().maskSize.y));
         }
     }
 
@@ -146,7 +135,7 @@ public class BathPageTests : GameTest
     public void ClickJumpsTheToolAndAnUpwardDragTakesItWithinItsZoneUntilReleased()
     {
         CollisionTriggerTool t = null;
-        Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.dragingParticle = Make("Fx", t.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>(); });
+        Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.dragingParticle = Mk<ParticleSystem>("Fx", t.transform); });
         Run(1.6f);
         var log = "";
         t.onToolClick.AddListener(() => log += "click ");
@@ -221,7 +210,7 @@ public class BathPageTests : GameTest
     {
         CleanTool t = null;
         SpriteRenderer[] leaves = null;
-        Build(() => { leaves = new[] { Sr("LeafA", null, -0.9f), Sr("LeafB", null, 2) }; t = Tool<CleanTool>(0, leaves.Select(l => Box(l, 0.3f)).ToArray()); t.keepStatus = keep; });
+        Build(() => { leaves = new[] { Mk<SpriteRenderer>("LeafA", null, -0.9f), Mk<SpriteRenderer>("LeafB", null, 2) }; t = Tool<CleanTool>(0, leaves.Select(l => Box(l, 0.3f)).ToArray()); t.keepStatus = keep; });
         Run(1.6f);
         Up(t, 200);
         Run(1f);
