@@ -26,7 +26,7 @@ public class BathPageTests : GameTest
     static void Up(BaseTool t, float dy, bool release = true) { Drag(t.gameObject, At, At + new Vector2(0, dy), 5, release); }
     static void Release(BaseTool t) { Send<IEndDragHandler>(t.gameObject, h => h.OnEndDrag(Pointer(At, At, Vector2.zero, true))); }
 
-    // The bath scene: the overlay from the map, model, tub, manager, and a tool pane of five 200 px pages on a canvas of 100 px a unit.
+    // Bath scene: overlay from the map, model, tub, manager, a pane of five 200 px pages (canvas 100 px a unit).
     void Build(Action tools = null)
     {
         using (Engine.Deferred())
@@ -197,8 +197,7 @@ public class BathPageTests : GameTest
             Assert.Equal(("lush_bath_bomb_water" + name + ".png", n, name == "2", false), (water.sprite.texture.name,
                 Count("BathPage/wow_stunning") + Count("BathPage/that's_a_special_one"), old is object && !old.texture, bomb.GetTouchEnable()));
             Run(0.5f);
-            Assert.Equal((1f, true), (water.color.a, bomb.GetTouchEnable()));
-            Assert.Equal(new Vector3(0, -2.5f), bomb.transform.position);
+            Assert.Equal((1f, true, new Vector3(0, -2.5f)), (water.color.a, bomb.GetTouchEnable(), bomb.transform.position));
         }
         Assert.Equal(3, Count("Tools/start"));
     }
@@ -233,20 +232,15 @@ public class BathPageTests : GameTest
         Build(() => t = Tool<ToweiTool>(0, Box(model.hair, 2)));
         Run(1.6f);
         Up(t, 400, false);
-        for (int i = 0; i < 70; i++)
-        {
-            Send<IDragHandler>(t.gameObject, h => h.OnDrag(Pointer(At, At + new Vector2(i, 400), new Vector2(1, 0), true)));
-            Engine.Step();
-        }
+        Drag(t.gameObject, At + new Vector2(0, 400), At + new Vector2(70, 400), 70, false);
         Assert.Equal(new Vector3(0, 0.7f), t.transform.position);
         Assert.Equal((1f, cacheSprite[Hair("towel_on")], false, 1), (model.hair1.color.a, model.hair1.sprite, model.hair.gameObject.activeSelf, Count("BathPage/bath_after_towel")));
         Release(t);
         Run(0.5f);
         Assert.Equal(0, t.tool_default_Image.color.a);
         Up(t, 400);
-        Assert.Equal(1, Count("Tools/start"));
         t.ResetStatus();
-        Assert.Equal(1, t.tool_default_Image.color.a);
+        Assert.Equal((1, 1f), (Count("Tools/start"), t.tool_default_Image.color.a));
         Up(t, 100);
         Assert.Equal(2, Count("Tools/start"));
     }
@@ -278,9 +272,7 @@ public class BathPageTests : GameTest
         var clone = GameObject.Find("Hair(Clone)").GetComponent<SpriteRenderer>();
         Assert.Equal(cacheSprite[Hair("mess")], clone.sprite);
         Run(0.6f);
-
-        Assert.False(clone);
-        Assert.Equal(1, model.hair.color.a);
+        Assert.Equal((false, 1f), ((bool)clone, model.hair.color.a));
         model.ShowTowei();
         Run(0.6f);
         foreach (var (show, hair) in new (Action, string)[] { (model.ShowDryHair, "wet"), (model.ShowMessHair, "mess"), (model.ShowDryHair, "dry") })
