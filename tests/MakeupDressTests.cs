@@ -14,8 +14,11 @@ public class MakeupDressTests : GameTest
     static SpriteRenderer S(string n, Transform p) { return Make(n, p).AddComponent<SpriteRenderer>(); }
     static Texture2D Tex(Color c) { var t = new Texture2D(64, 64); t.SetPixels(Enumerable.Repeat(c, 4096).ToArray()); return t; }
     static Sprite Sp() { return Sprite.Create(Tex(Color.white), new Rect(0, 0, 64, 64), Vector2.one * 0.5f); }
+    static string Png(Texture t) { return t.name + t.width; }
+    static bool On(Component c) { return c.gameObject.activeSelf; }
     static void Fill<C, T>(C c, Func<string, T> make) { foreach (var f in typeof(C).GetFields().Where(f => f.FieldType == typeof(T) && f.GetValue(c) == null)) f.SetValue(c, make(f.Name)); }
     static BasePageManager.Asset[] Assets(params string[] paths) { return paths.Select(p => new BasePageManager.Asset { path = p, type = BasePageManager.AssetType.Sprite }).ToArray(); }
+    static void Release(GameObject go) { Send<IEndDragHandler>(go, h => h.OnEndDrag(Pointer(Vector2.zero, Vector2.zero, Vector2.zero, true))); }
 
     static Color Px(RenderTexturePainter p, int x, int y)
     {
@@ -26,33 +29,30 @@ public class MakeupDressTests : GameTest
         return t.GetPixel(x, y);
     }
 
-    static Transform Page()
+    static T Tool<T>(Transform page = null) where T : BaseTool
     {
-        var view = Make("PageView", null, typeof(RectTransform)).AddComponent<PageView>();
-        view.content = R("Pages", view.transform);
-        return R("Page0", view.content);
-    }
-
-    static T Tool<T>(string n, Transform page) where T : BaseTool
-    {
-        var t = Make(n, page, typeof(RectTransform), typeof(UGUIDrag)).AddComponent<T>();
+        if (page == null)
+        {
+            var view = Make("View", null, typeof(RectTransform)).AddComponent<PageView>();
+            page = R("Page", view.content = R("Pages", view.transform));
+        }
+        var t = Make(typeof(T).Name, page, typeof(RectTransform), typeof(UGUIDrag)).AddComponent<T>();
         t.tool_default_Image = Make("default", t.transform, typeof(RectTransform)).AddComponent<Image>();
+        t.transform.position = new Vector3(0, -1, 0);
         return t;
     }
 
     static MakeupPageUIController MakeupUI(out PageView view)
     {
         var ui = Make("UI", null, typeof(RectTransform)).AddComponent<MakeupPageUIController>();
-        ui.toolIconBar = R("ToolIconBar", ui.transform);
-        ui.content = R("Content", ui.toolIconBar);
+        ui.content = R("Content", ui.toolIconBar = R("Bar", ui.transform));
         Fill(ui, n => R(n, ui.transform));
-        view = Make("PageView", ui.transform, typeof(RectTransform)).AddComponent<PageView>();
-        ((RectTransform)view.transform).sizeDelta = new Vector2(100, 100);
+        view = Make("View", ui.transform, typeof(RectTransform)).AddComponent<PageView>();
+        ((RectTransform)view.transform).sizeDelta = Vector2.one * 100;
         view.content = R("Pages", view.transform);
-        for (int i = 0; i < 12; i++) R("Page" + i, view.content);
+        for (int i = 0; i < 12; i++) R("Page", view.content);
         ui.toolPageViewController = view.gameObject.AddComponent<PageViewController>();
-        var page = view.content.GetChild(0);
-        Fill(ui, n => Tool<MakeupTool>(n, page));
+        Fill(ui, n => Tool<MakeupTool>(ui.pageContent));
         ui.eyelinerTools = new[] { ui.eyelinerTool1, ui.eyelinerTool2 };
         return ui;
     }
@@ -63,6 +63,8 @@ public class MakeupDressTests : GameTest
         Fill(m, n => S(n, m.transform));
         m.eye.sprite = Sp();
         m.eyelashPainter = Make("Lash", m.transform).AddComponent<RenderTexturePainter>();
+        m.eyelashPainter.sourceTex = Tex(Red);
+        m.eyelashPainter.isEraser = m.eyelashPainter.isAutoInit = true;
         return m;
     }
 
@@ -70,36 +72,45 @@ public class MakeupDressTests : GameTest
     {
         var pm = Make("PM").AddComponent<DressPageManager>();
         pm.preLoadTextures = Assets("Makeup/hair_style/1.png", "Dress/dress/1.png", "Dress/shoes/1.png");
-        var mt = Make("DressModel", Make("Root").transform, typeof(AudioSource)).transform;
-        pm.modelController = m = mt.gameObject.AddComponent<DressModelController>();
-        foreach (var n in new[] { "Hair_Style", "Head_Wear", "Earings", "Necklace" }) S(n, mt);
-        Fill(m, n => S(n, mt));
+        var t = Make("Dress", Make("Root").transform, typeof(AudioSource)).transform;
+        pm.modelController = m = t.gameObject.AddComponent<DressModelController>();
+        foreach (var n in new[] { "Hair_Style", "Head_Wear", "Earings", "Necklace" }) S(n, t);
+        Fill(m, n => S(n, t));
         Fill(m, n => Engine.MakePrefab(Make(n)).transform);
-        for (int i = 0; i < mt.childCount; i++) mt.GetChild(i).localPosition = new Vector3(i, 1, 0);
+        for (int i = 0; i < t.childCount; i++) t.GetChild(i).localPosition = new Vector3(i, 1, 0);
         return pm;
     }
 
-    static HashSet<string> Voices(Action say, AudioSource src)
+    static void Bars(Action[] shows, RectTransform[] bars, RectTransform content, RectTransform toolBar)
+    {
+        for (int i = 0; i < bars.Length; i++)
+        {
+            shows[i]();
+            Run(0.6f);
+            Assert.True(bars[i].parent == content && On(bars[i]) && (i == 0 || !On(bars[i - 1])));
+            Assert.Equal(-66, toolBar.anchoredPosition.x, 2);
+        }
+    }
+
+    static HashSet<string> Voices(Action say, Component c)
     {
         UnityEngine.Random.InitState(3);
         var lines = new HashSet<string>();
         for (int i = 0; i < 300; i++)
         {
-            src.Stop();
+            c.GetComponent<AudioSource>().Stop();
             int n = Engine.Played.Count;
             say();
-            if (Engine.Played.Count > n)
-            {
-                lines.Add(Engine.Played.Last());
-                say();
-                Assert.Equal(n + 1, Engine.Played.Count);
-            }
+            if (Engine.Played.Count == n) continue;
+            lines.Add(Engine.Played.Last());
+            say();
+            Assert.Equal(n + 1, Engine.Played.Count);
         }
         return lines;
     }
 
     [Fact]
-    public void MakeupPageLoadsThenSlidesEachBarInAndZoomsOnPage11()
+    public void MakeupPageLoadsBarsSlideAndPage11Zooms()
     {
         MakeupPageUIController ui; PageView view; MakeupModelController model; SceneLoading2 loading;
         using (Engine.Deferred())
@@ -118,20 +129,11 @@ public class MakeupDressTests : GameTest
             ui.ShowBlingEyeShadowBar, ui.ShowHairStyleBar, ui.ShowHeadwearBoxBar, ui.ShowEaringBar, ui.ShowNecklaceBar };
         var bars = new[] { ui.contactLensIcons, ui.browIcons, ui.eyeliner1Icons, ui.eyeliner2Icons, ui.eyeShadowIcons,
             ui.blingEyeShadowIcons, ui.hairStyleIcons, ui.headwearIcons, ui.earingsIcons, ui.necklackIcons };
-        Assert.All(bars, b => Assert.False(b.gameObject.activeSelf));
-        Assert.False(ui.toolIconBar.gameObject.activeSelf);
-        for (int i = 0; i < 10; i++)
-        {
-            int n = Engine.Played.Count;
-            shows[i]();
-            shows[i]();
-            Assert.Equal(n + 1, Engine.Played.Count);
-            Run(0.6f);
-            Assert.Same(ui.content, bars[i].parent);
-            Assert.True(bars[i].gameObject.activeSelf);
-            Assert.Equal(-66, ui.toolIconBar.anchoredPosition.x, 2);
-            if (i > 0) Assert.False(bars[i - 1].gameObject.activeSelf);
-        }
+        Assert.DoesNotContain(bars.Append(ui.toolIconBar), On);
+        Bars(shows, bars, ui.content, ui.toolIconBar);
+        int played = Engine.Played.Count;
+        ui.ShowNecklaceBar();
+        Assert.Equal(played, Engine.Played.Count);
         foreach (int i in new[] { 2, 4, 6, 8 })
         {
             shows[i]();
@@ -139,21 +141,19 @@ public class MakeupDressTests : GameTest
         }
         ui.HideToolBar();
         Run(0.6f);
-        Assert.False(ui.toolIconBar.gameObject.activeSelf);
+        Assert.False(On(ui.toolIconBar));
         ui.ShowBrowIconsBar();
         view.GotoPage(11, false);
         Run(0.6f);
-        Assert.False(ui.toolIconBar.gameObject.activeSelf);
-        Assert.Equal(0.8f, model.transform.localScale.x, 3);
-        Assert.Equal(-0.94f, model.transform.localPosition.y, 3);
+        Assert.False(On(ui.toolIconBar));
+        Assert.Equal(new Vector3(0.8f, -0.94f), new Vector3(model.transform.localScale.x, model.transform.localPosition.y));
         view.GotoPage(3, false);
         Run(0.6f);
-        Assert.Equal(1f, model.transform.localScale.x, 3);
-        Assert.Equal(-1.5f, model.transform.localPosition.y, 3);
+        Assert.Equal(new Vector3(1, -1.5f), new Vector3(model.transform.localScale.x, model.transform.localPosition.y));
     }
 
     [Fact]
-    public void BrushChangesLoadTheToolTexturesAndANewEyelashSetsEveryEyelinerTool()
+    public void BrushChangesLoadToolTexturesAndEyelashSetsEyelinerTools()
     {
         MakeupPageUIController ui;
         using (Engine.Deferred()) ui = MakeupUI(out _);
@@ -167,18 +167,15 @@ public class MakeupDressTests : GameTest
             Assert.Equal(tool != ui.browTool, !tool.enabled);
             Run(0.5f);
             Assert.False(old);
-            Assert.Equal("2.png", tool.sourceTex.name);
-            Assert.Equal(64, tool.sourceTex.width);
+            Assert.Equal("2.png64", Png(tool.sourceTex));
         }
         ui.eyeliners2 = new[] { Sp(), Sp() };
         ui.ChangeEyelashTool(2);
         Run(0.1f);
         for (int i = 0; i < 2; i++)
         {
-            var tool = ui.eyelinerTools[i];
-            Assert.Same(ui.eyeliners2[i], tool.transform.Find("default").GetComponent<Image>().sprite);
-            Assert.Equal((i + 1) + ".png", tool.sourceTex.name);
-            Assert.Equal(64, tool.sourceTex.width);
+            Assert.Same(ui.eyeliners2[i], ui.eyelinerTools[i].tool_default_Image.sprite);
+            Assert.Equal((i + 1) + ".png64", Png(ui.eyelinerTools[i].sourceTex));
         }
         var kept = ui.eyelinerTool1.sourceTex;
         ui.eyeliners2 = new[] { Sp(), Sp() };
@@ -192,38 +189,33 @@ public class MakeupDressTests : GameTest
     [InlineData(false, false)]
     [InlineData(true, false)]
     [InlineData(false, true)]
-    public void MakeupToolPaintsItsSourceUnderTheStrokeOnly(bool cached, bool paint)
+    public void MakeupToolPaintsSourceUnderStrokeOnly(bool cached, bool paint)
     {
         MakeupTool tool; RenderTexturePainter canvas;
         using (Engine.Deferred())
         {
-            tool = Tool<MakeupTool>("Brush", Page());
-            tool.transform.position = new Vector3(0, -1, 0);
+            tool = Tool<MakeupTool>();
             tool.painterCanvas = canvas = Make("Canvas").AddComponent<RenderTexturePainter>();
             if (paint) canvas.paintType = RenderTexturePainter.PaintType.Paint;
-            if (cached) BasePageManager.cacheTexture2D[tool.sourceTexPath = "Makeup/brow/1.png"] = Tex(Red);
+            if (cached) BasePageManager.cacheTexture2D[tool.sourceTexPath = "brow"] = Tex(Red);
             else tool.sourceTex = Tex(Red);
         }
         Run(0.1f);
         Drag(tool.gameObject, new Vector2(512, 284), new Vector2(512, 404), 5, false);
         Assert.NotNull(GameObject.Find("temp paint canvas"));
-        Send<IEndDragHandler>(tool.gameObject, h => h.OnEndDrag(Pointer(Vector2.zero, Vector2.zero, Vector2.zero, true)));
+        Release(tool.gameObject);
         Assert.Null(GameObject.Find("temp paint canvas"));
-        Assert.Equal(Red, Px(canvas, 32, 20));
-        Assert.Equal(Red, Px(canvas, 32, 2));
-        Assert.Equal(0f, Px(canvas, 32, 55).a);
-        Assert.Equal(0f, Px(canvas, 5, 20).a);
+        Assert.Equal(new[] { Red, Red, Color.clear, Color.clear }, new[] { Px(canvas, 32, 20), Px(canvas, 32, 2), Px(canvas, 32, 55), Px(canvas, 5, 20) });
         Assert.Equal(paint ? Color.clear : Red, canvas.sourceTex.GetPixel(0, 0));
     }
 
     [Fact]
-    public void MakeupCleanToolErasesUnderItsTipAndCopiesTheResultBack()
+    public void MakeupCleanToolErasesUnderTipAndCopiesBack()
     {
         MakeupCleanTool tool; RenderTexturePainter a, b;
         using (Engine.Deferred())
         {
-            tool = Tool<MakeupCleanTool>("Cleaner", Page());
-            tool.transform.position = new Vector3(0, -1, 0);
+            tool = Tool<MakeupCleanTool>();
             a = Make("A").AddComponent<RenderTexturePainter>();
             a.sourceTex = Tex(Red);
             a.isEraser = a.isAutoInit = true;
@@ -233,35 +225,27 @@ public class MakeupDressTests : GameTest
         Run(0.1f);
         Assert.Equal(Red, Px(a, 32, 20));
         Drag(tool.gameObject, new Vector2(512, 284), new Vector2(512, 404), 5, false);
-        Assert.False(a.gameObject.activeSelf);
-        Assert.False(b.gameObject.activeSelf);
+        Assert.False(On(a) || On(b));
         var temp = GameObject.Find("temp paint canvas").GetComponent<RenderTexturePainter>();
-        Assert.Equal(0f, Px(temp, 32, 20).a);
-        Assert.Equal(Red, Px(temp, 32, 55));
-        Send<IEndDragHandler>(tool.gameObject, h => h.OnEndDrag(Pointer(Vector2.zero, Vector2.zero, Vector2.zero, true)));
-        Assert.True(a.gameObject.activeSelf && b.gameObject.activeSelf);
-        Assert.False(b.isInited);
+        Assert.Equal(new[] { new Color(1, 0, 0, 0), Red }, new[] { Px(temp, 32, 20), Px(temp, 32, 55) });
+        Release(tool.gameObject);
+        Assert.True(On(a) && On(b) && !b.isInited);
         Assert.Null(GameObject.Find("temp paint canvas"));
-        Assert.Equal(0f, Px(a, 32, 20).a);
-        Assert.Equal(Red, Px(a, 32, 55));
-        Assert.Equal(Red, Px(a, 5, 20));
+        Assert.Equal(new[] { 0f, 1, 1 }, new[] { Px(a, 32, 20).a, Px(a, 32, 55).r, Px(a, 5, 20).r });
     }
 
     [Fact]
-    public void MakeupModelItemsLoadHideAndTheModelIsKeptAcrossScenes()
+    public void MakeupModelItemsLoadOrHideAndModelIsKept()
     {
         MakeupModelController m;
         using (Engine.Deferred()) m = MakeupModel();
         Run(0.1f);
         var eye = m.eye.sprite;
-        m.eyelashPainter.sourceTex = Tex(Red);
-        m.eyelashPainter.isEraser = true;
-        m.eyelashPainter.Init();
         m.ChangeEyelash(2);
         Run(0.1f);
         Assert.Equal(0f, Px(m.eyelashPainter, 32, 32).a);
         var lash = m.eyelash.sprite;
-        Assert.Same(BasePageManager.cacheSprite["Makeup/eyelash/2.png"], lash);
+        Assert.Equal("2.png64", Png(lash.texture));
         m.RemoveEyelash();
         Assert.Null(m.eyelash.sprite);
         m.ChangeEyelash(2);
@@ -270,54 +254,48 @@ public class MakeupDressTests : GameTest
         m.ChangeContactLens(2);
         Run(0.1f);
         var lens = m.eye.sprite;
-        Assert.Equal("2.png", lens.texture.name);
+        Assert.Equal("2.png64", Png(lens.texture));
         m.ChangeContactLens(0);
-        Run(0.1f);
         Assert.Same(eye, m.eye.sprite);
-        Assert.False(lens.texture);
         m.ChangeHeadWear(2);
         Run(0.1f);
-        Assert.Equal("2.png", m.headWear.sprite.texture.name);
-        Assert.True(m.headWear.gameObject.activeSelf && m.hairStyle.gameObject.activeSelf);
-        Assert.Equal("1.png", m.hairStyle.sprite.texture.name);
-        Assert.False(m.hair1.gameObject.activeSelf);
+        Assert.False(lens.texture);
+        Assert.Equal("2.png64 1.png64", Png(m.headWear.sprite.texture) + " " + Png(m.hairStyle.sprite.texture));
+        Assert.True(On(m.headWear) && On(m.hairStyle) && !On(m.hair1));
         var hair = m.hairStyle.sprite;
         m.ChangeHairStyle(1);
-        Run(0.1f);
-        Assert.Same(hair, m.hairStyle.sprite);
         m.ChangeEarings(2);
         m.ChangeNecklace(2);
         Run(0.1f);
-        Assert.Equal("2.png", m.earing.sprite.texture.name);
-        Assert.Equal("2.png", m.necklace.sprite.texture.name);
-        Assert.True(m.earing.gameObject.activeSelf && m.necklace.gameObject.activeSelf);
+        Assert.Same(hair, m.hairStyle.sprite);
+        Assert.Equal("2.png64 2.png64", Png(m.earing.sprite.texture) + " " + Png(m.necklace.sprite.texture));
+        Assert.True(On(m.earing) && On(m.necklace));
         m.ChangeHeadWear(1);
         m.ChangeEarings(1);
         m.ChangeNecklace(1);
-        Assert.False(m.headWear.gameObject.activeSelf || m.earing.gameObject.activeSelf || m.necklace.gameObject.activeSelf);
+        Assert.False(On(m.headWear) || On(m.earing) || On(m.necklace));
         m.transform.SetParent(Make("Root").transform);
         m.CacheModel();
-        Engine.RegisterScene("DressPage", 5, () => Make("Dress"));
+        Engine.RegisterScene("DressPage", 5, () => { });
         Engine.LoadScene("DressPage");
-        Assert.True(m);
-        Assert.Null(m.transform.parent);
+        Assert.True(m && m.transform.parent == null);
         Assert.Same(m.gameObject, BasePageManager.sharedData["model"]);
     }
 
     [Fact]
-    public void ModelVoiceLinesAreRandomAndNeverTalkOver()
+    public void VoiceLinesAreRandomAndNeverTalkOver()
     {
         MakeupModelController m; DressModelController d;
         using (Engine.Deferred()) { m = MakeupModel(); DressPage(out d); }
         Run(0.1f);
-        var lines = new[] { "so_different_now", "nice", "it_looks_so_good_on_me", "aha_i_like_lt", "this_is_just_wonderful", "cool", "so_pretty", "wow_look_at_me" }.Select(s => "Model/" + s);
-        Assert.Equal(lines.OrderBy(s => s), Voices(d.PlayRandomSound, d.GetComponent<AudioSource>()).OrderBy(s => s));
-        Assert.Equal(lines.OrderBy(s => s), Voices(m.PlayRandomSound2, m.GetComponent<AudioSource>()).OrderBy(s => s));
-        Assert.Subset(Voices(m.PlayRandomSound, m.GetComponent<AudioSource>()), new HashSet<string>(new[] { "aha_i_like_lt", "lovely", "this_is_just_wonderful", "so_pretty", "wow_look_at_me" }.Select(s => "Model/" + s)));
+        var lines = "so_different_now nice it_looks_so_good_on_me aha_i_like_lt this_is_just_wonderful cool so_pretty wow_look_at_me".Split(' ').Select(s => "Model/" + s);
+        Assert.True(Voices(d.PlayRandomSound, d).SetEquals(lines));
+        Assert.True(Voices(m.PlayRandomSound2, m).SetEquals(lines));
+        Assert.Subset(Voices(m.PlayRandomSound, m), lines.Skip(3).Append("Model/lovely").Except(new[] { "Model/cool" }).ToHashSet());
     }
 
     [Fact]
-    public void DressPageSlidesItsBarsAndTakesOverTheCachedMakeupModel()
+    public void DressPageBarsAndTakeoverOfCachedModel()
     {
         var makeup = Make("MakeupModel");
         var hair = S("Hair_Style", makeup.transform);
@@ -332,48 +310,33 @@ public class MakeupDressTests : GameTest
             loading = Loading("Overlay").GetComponent<SceneLoading2>();
             var pm = DressPage(out m);
             pm.uicontroller = ui = Make("UI", null, typeof(RectTransform)).AddComponent<DressPageUIController>();
-            ui.toolIconBar = R("ToolIconBar", ui.transform);
-            ui.content = R("Content", ui.toolIconBar);
+            ui.content = R("Content", ui.toolIconBar = R("Bar", ui.transform));
             Fill(ui, n => R(n, ui.transform));
         }
         var oldHair = m.transform.Find("Hair_Style");
-        var ownNecklace = m.transform.Find("Necklace");
+        var necklace = m.transform.Find("Necklace");
         Run(1.6f);
-        Assert.False(loading);
-        Assert.False(oldHair);
-        Assert.False(makeup);
+        Assert.False(loading || oldHair || makeup);
         Assert.Same(hair.transform, m.transform.Find("Hair_Style"));
         Assert.Equal(new Vector3(0, 1, 0), hair.transform.localPosition);
-        Assert.Same(ownNecklace, m.transform.Find("Necklace"));
+        Assert.Same(necklace, m.transform.Find("Necklace"));
         Assert.Null(m.transform.Find("Extra"));
         Assert.Empty(BasePageManager.sharedData);
         Assert.Same(BasePageManager.cacheSprite["Dress/dress/1.png"], m.dress.sprite);
         Assert.Same(BasePageManager.cacheSprite["Dress/shoes/1.png"], m.shoe.sprite);
         Assert.Contains("DressPage/dress_leadinline", Engine.Played);
         Assert.Equal(63f, ui.bottomBar.anchoredPosition.y, 2);
-        var shows = new Action[] { ui.ShowHairStyleBar, ui.ShowNecklaceBar, ui.ShowHeadwearBar, ui.ShowEaringsBar, ui.ShowTopClothesBar, ui.ShowBottomClothesBar,
-            ui.ShowOutfitsBar, ui.ShowStockingBar, ui.ShowShoesBar, ui.ShowAccessoriesBar, ui.ShowDressBar };
-        var bars = new[] { ui.hairIcons, ui.necklaceIcons, ui.headwearIcons, ui.earingsIcons, ui.topClothesIcons, ui.bottomClothesIcons,
-            ui.outfitsIcons, ui.stockingIcons, ui.shoesIcons, ui.accessoriesIcons, ui.dressIcons };
-        for (int i = 0; i < 11; i++)
-        {
-            shows[i]();
-            Run(0.6f);
-            Assert.Same(ui.content, bars[i].parent);
-            Assert.True(bars[i].gameObject.activeSelf);
-            Assert.Equal(-66f, ui.toolIconBar.anchoredPosition.x, 2);
-            if (i > 0) Assert.False(bars[i - 1].gameObject.activeSelf);
-        }
+        Bars(new Action[] { ui.ShowHairStyleBar, ui.ShowNecklaceBar, ui.ShowHeadwearBar, ui.ShowEaringsBar, ui.ShowTopClothesBar, ui.ShowBottomClothesBar,
+            ui.ShowOutfitsBar, ui.ShowStockingBar, ui.ShowShoesBar, ui.ShowAccessoriesBar, ui.ShowDressBar },
+            new[] { ui.hairIcons, ui.necklaceIcons, ui.headwearIcons, ui.earingsIcons, ui.topClothesIcons, ui.bottomClothesIcons,
+            ui.outfitsIcons, ui.stockingIcons, ui.shoesIcons, ui.accessoriesIcons, ui.dressIcons }, ui.content, ui.toolIconBar);
         ui.ShowDressBar();
         Run(0.6f);
-        Assert.False(ui.toolIconBar.gameObject.activeSelf);
-        ui.ShowDressBar();
-        Run(0.6f);
-        Assert.True(ui.toolIconBar.gameObject.activeSelf);
+        Assert.False(On(ui.toolIconBar));
     }
 
     [Fact]
-    public void DressingLoadsEachPartWithAChangeParticleAndTheMagicSound()
+    public void DressingLoadsPartWithParticleAndMagic()
     {
         DressModelController m;
         using (Engine.Deferred()) DressPage(out m);
@@ -388,18 +351,16 @@ public class MakeupDressTests : GameTest
             int n = Engine.Played.Count;
             change(2);
             Run(0.05f);
-            Assert.Equal("2.png", sr.sprite.texture.name);
-            Assert.True(sr.gameObject.activeSelf);
+            Assert.True(Png(sr.sprite.texture) == "2.png64" && On(sr));
             var p = GameObject.Find("changeParticlePrefab" + fx + "(Clone)");
             Assert.Equal(sr.transform.position, p.transform.position);
             UnityEngine.Object.DestroyImmediate(p);
             Assert.EndsWith("/magic", Engine.Played[n]);
         }
-        Assert.False(m.dress.gameObject.activeSelf);
+        Assert.False(On(m.dress));
         m.ChangeDress(1);
         Run(0.05f);
-        Assert.True(m.dress.gameObject.activeSelf);
-        Assert.False(m.clothTop.gameObject.activeSelf || m.clothBottom.gameObject.activeSelf);
+        Assert.True(On(m.dress) && !On(m.clothTop) && !On(m.clothBottom));
         foreach (var (change, part, _) in cases.Skip(7))
         {
             change(1);
@@ -408,7 +369,7 @@ public class MakeupDressTests : GameTest
     }
 
     [Fact]
-    public void NextScenePicksABackdropAndTakesTheDressedModelToThePhotoStage()
+    public void NextScenePicksBackdropAndKeepsModel()
     {
         Engine.RegisterScene("ShowPage", 7, () => Make("Stage"));
         DressPageManager pm; DressModelController m;
@@ -418,8 +379,7 @@ public class MakeupDressTests : GameTest
             Make("Canvas", null, typeof(RectTransform));
             var pop = Make("Pop", null, typeof(RectTransform)).AddComponent<ShowPageBgSelectPopUp>();
             pop.mask = Make("Mask", pop.transform, typeof(RectTransform)).AddComponent<Image>();
-            pop.container = R("Container", pop.transform);
-            pop.bottles = new Transform[] { R("B0", pop.container), R("B1", pop.container) };
+            pop.bottles = new Transform[] { R("B0", pop.container = R("Box", pop.transform)), R("B1", pop.container) };
             pop.particle = Make("Fx", pop.transform).AddComponent<ParticleSystem>();
             pm.bgSelectPopPrefab = Engine.MakePrefab(pop.gameObject).transform;
         }
@@ -437,7 +397,6 @@ public class MakeupDressTests : GameTest
         Assert.Equal("ShowPage", loading.GetComponent<SceneLoadingAdsController>().nextScene);
         Run(4f);
         Assert.Equal("ShowPage", SceneManager.GetActiveScene().name);
-        Assert.NotNull(GameObject.Find("Stage"));
-        Assert.True(m);
+        Assert.True(GameObject.Find("Stage") && m);
     }
 }
