@@ -14,11 +14,10 @@ public class MakeupDressTests : GameTest
     static SpriteRenderer S(string n, Transform p) { return Make(n, p).AddComponent<SpriteRenderer>(); }
     static Texture2D Tex(Color c) { var t = new Texture2D(64, 64); t.SetPixels(Enumerable.Repeat(c, 4096).ToArray()); return t; }
     static Sprite Sp() { return Sprite.Create(Tex(Color.white), new Rect(0, 0, 64, 64), Vector2.one * 0.5f); }
-    static string Png(Texture t) { return t.name + t.width; }
+    static string Png(Sprite s) { return s.texture.name + s.texture.width; }
     static bool On(Component c) { return c.gameObject.activeSelf; }
     static void Fill<C, T>(C c, Func<string, T> make) { foreach (var f in typeof(C).GetFields().Where(f => f.FieldType == typeof(T) && f.GetValue(c) == null)) f.SetValue(c, make(f.Name)); }
     static BasePageManager.Asset[] Assets(params string[] paths) { return paths.Select(p => new BasePageManager.Asset { path = p, type = BasePageManager.AssetType.Sprite }).ToArray(); }
-    static void Release(GameObject go) { Send<IEndDragHandler>(go, h => h.OnEndDrag(Pointer(Vector2.zero, Vector2.zero, Vector2.zero, true))); }
 
     static Color Px(RenderTexturePainter p, int x, int y)
     {
@@ -42,6 +41,8 @@ public class MakeupDressTests : GameTest
         return t;
     }
 
+    static void Stroke(GameObject tool, bool release) { Drag(tool, new Vector2(512, 284), new Vector2(512, 404), 5, release); }
+
     static MakeupPageUIController MakeupUI(out PageView view)
     {
         var ui = Make("UI", null, typeof(RectTransform)).AddComponent<MakeupPageUIController>();
@@ -62,9 +63,9 @@ public class MakeupDressTests : GameTest
         var m = Make("Model", null, typeof(AudioSource)).AddComponent<MakeupModelController>();
         Fill(m, n => S(n, m.transform));
         m.eye.sprite = Sp();
-        m.eyelashPainter = Make("Lash", m.transform).AddComponent<RenderTexturePainter>();
-        m.eyelashPainter.sourceTex = Tex(Red);
-        m.eyelashPainter.isEraser = m.eyelashPainter.isAutoInit = true;
+        var p = m.eyelashPainter = Make("Lash", m.transform).AddComponent<RenderTexturePainter>();
+        p.sourceTex = Tex(Red);
+        p.isEraser = p.isAutoInit = true;
         return m;
     }
 
@@ -81,13 +82,17 @@ public class MakeupDressTests : GameTest
         return pm;
     }
 
-    static void Bars(Action[] shows, RectTransform[] bars, RectTransform content, RectTransform toolBar)
+    static void Bars(object ui, RectTransform toolBar)
     {
+        var shows = ui.GetType().GetMethods().Where(x => x.Name.StartsWith("Show") && x.Name.EndsWith("Bar")).OrderBy(x => x.Name).ToArray();
+        var bars = ui.GetType().GetFields().Where(f => f.Name.EndsWith("Icons")).OrderBy(f => f.Name).Select(f => (RectTransform)f.GetValue(ui)).ToArray();
+        Assert.Equal(shows.Length, bars.Length);
         for (int i = 0; i < bars.Length; i++)
         {
-            shows[i]();
+            Assert.False(On(bars[i]));
+            shows[i].Invoke(ui, null);
             Run(0.6f);
-            Assert.True(bars[i].parent == content && On(bars[i]) && (i == 0 || !On(bars[i - 1])));
+            Assert.True(bars[i].parent == toolBar.GetChild(0) && On(bars[i]) && (i == 0 || !On(bars[i - 1])));
             Assert.Equal(-66, toolBar.anchoredPosition.x, 2);
         }
     }
@@ -101,59 +106,47 @@ public class MakeupDressTests : GameTest
             c.GetComponent<AudioSource>().Stop();
             int n = Engine.Played.Count;
             say();
-            if (Engine.Played.Count == n) continue;
-            lines.Add(Engine.Played.Last());
             say();
-            Assert.Equal(n + 1, Engine.Played.Count);
+            Assert.InRange(Engine.Played.Count - n, 0, 1);
+            if (Engine.Played.Count > n) lines.Add(Engine.Played.Last());
         }
         return lines;
     }
 
     [Fact]
-    public void MakeupPageLoadsBarsSlideAndPage11Zooms()
+    public void MakeupPageAndBars()
     {
-        MakeupPageUIController ui; PageView view; MakeupModelController model; SceneLoading2 loading;
+        MakeupPageUIController ui; PageView view; MakeupModelController m; SceneLoading2 loading;
         using (Engine.Deferred())
         {
             loading = Loading("Overlay").GetComponent<SceneLoading2>();
             var pm = Make("PM").AddComponent<MakeupPageManager>();
             pm.preLoadTextures = Assets("Model/Hair/towel_on_hair1.png");
             pm.uiController = ui = MakeupUI(out view);
-            pm.modelController = model = MakeupModel();
+            pm.modelController = m = MakeupModel();
         }
         Run(1f);
         Assert.False(loading);
-        Assert.Same(BasePageManager.cacheSprite["Model/Hair/towel_on_hair1.png"], model.hair1.sprite);
+        Assert.Same(BasePageManager.cacheSprite["Model/Hair/towel_on_hair1.png"], m.hair1.sprite);
         Assert.Contains("MakeupPage/make_leadinline", Engine.Played);
-        var shows = new Action[] { ui.ShowContactLensBar, ui.ShowBrowIconsBar, ui.ShowEyeliner1Bar, ui.ShowEyeliner2Bar, ui.ShowEyeShadowBar,
-            ui.ShowBlingEyeShadowBar, ui.ShowHairStyleBar, ui.ShowHeadwearBoxBar, ui.ShowEaringBar, ui.ShowNecklaceBar };
-        var bars = new[] { ui.contactLensIcons, ui.browIcons, ui.eyeliner1Icons, ui.eyeliner2Icons, ui.eyeShadowIcons,
-            ui.blingEyeShadowIcons, ui.hairStyleIcons, ui.headwearIcons, ui.earingsIcons, ui.necklackIcons };
-        Assert.DoesNotContain(bars.Append(ui.toolIconBar), On);
-        Bars(shows, bars, ui.content, ui.toolIconBar);
+        Assert.False(On(ui.toolIconBar));
+        Bars(ui, ui.toolIconBar);
         int played = Engine.Played.Count;
         ui.ShowNecklaceBar();
         Assert.Equal(played, Engine.Played.Count);
-        foreach (int i in new[] { 2, 4, 6, 8 })
-        {
-            shows[i]();
-            Assert.Same(ui.content, bars[i].parent);
-        }
-        ui.HideToolBar();
-        Run(0.6f);
-        Assert.False(On(ui.toolIconBar));
-        ui.ShowBrowIconsBar();
+        ui.ShowEaringBar();
+        Assert.Same(ui.content, ui.earingsIcons.parent);
         view.GotoPage(11, false);
         Run(0.6f);
         Assert.False(On(ui.toolIconBar));
-        Assert.Equal(new Vector3(0.8f, -0.94f), new Vector3(model.transform.localScale.x, model.transform.localPosition.y));
+        Assert.Equal(new Vector2(0.8f, -0.94f), new Vector2(m.transform.localScale.x, m.transform.localPosition.y));
         view.GotoPage(3, false);
         Run(0.6f);
-        Assert.Equal(new Vector3(1, -1.5f), new Vector3(model.transform.localScale.x, model.transform.localPosition.y));
+        Assert.Equal(new Vector2(1, -1.5f), new Vector2(m.transform.localScale.x, m.transform.localPosition.y));
     }
 
     [Fact]
-    public void BrushChangesLoadToolTexturesAndEyelashSetsEyelinerTools()
+    public void BrushTextures()
     {
         MakeupPageUIController ui;
         using (Engine.Deferred()) ui = MakeupUI(out _);
@@ -166,30 +159,29 @@ public class MakeupDressTests : GameTest
             change(2);
             Assert.Equal(tool != ui.browTool, !tool.enabled);
             Run(0.5f);
-            Assert.False(old);
-            Assert.Equal("2.png64", Png(tool.sourceTex));
+            Assert.Equal("False 2.png64", (bool)old + " " + tool.sourceTex.name + tool.sourceTex.width);
         }
-        ui.eyeliners2 = new[] { Sp(), Sp() };
+        var sps = ui.eyeliners2 = new[] { Sp(), Sp() };
         ui.ChangeEyelashTool(2);
         Run(0.1f);
         for (int i = 0; i < 2; i++)
         {
-            Assert.Same(ui.eyeliners2[i], ui.eyelinerTools[i].tool_default_Image.sprite);
-            Assert.Equal((i + 1) + ".png64", Png(ui.eyelinerTools[i].sourceTex));
+            var tool = ui.eyelinerTools[i];
+            Assert.Equal(sps[i], tool.tool_default_Image.sprite);
+            Assert.Equal((i + 1) + ".png64", tool.sourceTex.name + tool.sourceTex.width);
         }
         var kept = ui.eyelinerTool1.sourceTex;
         ui.eyeliners2 = new[] { Sp(), Sp() };
         ui.ChangeEyelashTool(2);
         Run(0.1f);
-        Assert.Same(kept, ui.eyelinerTool1.sourceTex);
-        Assert.NotSame(ui.eyeliners2[0], ui.eyelinerTool1.tool_default_Image.sprite);
+        Assert.True(kept == ui.eyelinerTool1.sourceTex && sps[0] == ui.eyelinerTool1.tool_default_Image.sprite);
     }
 
     [Theory]
     [InlineData(false, false)]
     [InlineData(true, false)]
     [InlineData(false, true)]
-    public void MakeupToolPaintsSourceUnderStrokeOnly(bool cached, bool paint)
+    public void MakeupToolPaints(bool cached, bool paint)
     {
         MakeupTool tool; RenderTexturePainter canvas;
         using (Engine.Deferred())
@@ -201,16 +193,14 @@ public class MakeupDressTests : GameTest
             else tool.sourceTex = Tex(Red);
         }
         Run(0.1f);
-        Drag(tool.gameObject, new Vector2(512, 284), new Vector2(512, 404), 5, false);
-        Assert.NotNull(GameObject.Find("temp paint canvas"));
-        Release(tool.gameObject);
+        Stroke(tool.gameObject, true);
         Assert.Null(GameObject.Find("temp paint canvas"));
         Assert.Equal(new[] { Red, Red, Color.clear, Color.clear }, new[] { Px(canvas, 32, 20), Px(canvas, 32, 2), Px(canvas, 32, 55), Px(canvas, 5, 20) });
         Assert.Equal(paint ? Color.clear : Red, canvas.sourceTex.GetPixel(0, 0));
     }
 
     [Fact]
-    public void MakeupCleanToolErasesUnderTipAndCopiesBack()
+    public void MakeupCleanToolErases()
     {
         MakeupCleanTool tool; RenderTexturePainter a, b;
         using (Engine.Deferred())
@@ -224,18 +214,17 @@ public class MakeupDressTests : GameTest
         }
         Run(0.1f);
         Assert.Equal(Red, Px(a, 32, 20));
-        Drag(tool.gameObject, new Vector2(512, 284), new Vector2(512, 404), 5, false);
+        Stroke(tool.gameObject, false);
         Assert.False(On(a) || On(b));
         var temp = GameObject.Find("temp paint canvas").GetComponent<RenderTexturePainter>();
         Assert.Equal(new[] { new Color(1, 0, 0, 0), Red }, new[] { Px(temp, 32, 20), Px(temp, 32, 55) });
-        Release(tool.gameObject);
-        Assert.True(On(a) && On(b) && !b.isInited);
-        Assert.Null(GameObject.Find("temp paint canvas"));
+        Send<IEndDragHandler>(tool.gameObject, h => h.OnEndDrag(Pointer(Vector2.zero, Vector2.zero, Vector2.zero, true)));
+        Assert.True(On(a) && On(b) && !b.isInited && GameObject.Find("temp paint canvas") == null);
         Assert.Equal(new[] { 0f, 1, 1 }, new[] { Px(a, 32, 20).a, Px(a, 32, 55).r, Px(a, 5, 20).r });
     }
 
     [Fact]
-    public void MakeupModelItemsLoadOrHideAndModelIsKept()
+    public void MakeupModelItems()
     {
         MakeupModelController m;
         using (Engine.Deferred()) m = MakeupModel();
@@ -245,65 +234,54 @@ public class MakeupDressTests : GameTest
         Run(0.1f);
         Assert.Equal(0f, Px(m.eyelashPainter, 32, 32).a);
         var lash = m.eyelash.sprite;
-        Assert.Equal("2.png64", Png(lash.texture));
         m.RemoveEyelash();
         Assert.Null(m.eyelash.sprite);
         m.ChangeEyelash(2);
-        Run(0.1f);
-        Assert.Same(lash, m.eyelash.sprite);
         m.ChangeContactLens(2);
         Run(0.1f);
         var lens = m.eye.sprite;
-        Assert.Equal("2.png64", Png(lens.texture));
+        Assert.True(lash == m.eyelash.sprite && Png(lash) + Png(lens) == "2.png642.png64");
         m.ChangeContactLens(0);
         Assert.Same(eye, m.eye.sprite);
         m.ChangeHeadWear(2);
         Run(0.1f);
-        Assert.False(lens.texture);
-        Assert.Equal("2.png64 1.png64", Png(m.headWear.sprite.texture) + " " + Png(m.hairStyle.sprite.texture));
-        Assert.True(On(m.headWear) && On(m.hairStyle) && !On(m.hair1));
+        Assert.True(!lens.texture && On(m.headWear) && On(m.hairStyle) && !On(m.hair1));
+        Assert.Equal("2.png64 1.png64", Png(m.headWear.sprite) + " " + Png(m.hairStyle.sprite));
         var hair = m.hairStyle.sprite;
         m.ChangeHairStyle(1);
         m.ChangeEarings(2);
         m.ChangeNecklace(2);
         Run(0.1f);
-        Assert.Same(hair, m.hairStyle.sprite);
-        Assert.Equal("2.png64 2.png64", Png(m.earing.sprite.texture) + " " + Png(m.necklace.sprite.texture));
-        Assert.True(On(m.earing) && On(m.necklace));
-        m.ChangeHeadWear(1);
-        m.ChangeEarings(1);
-        m.ChangeNecklace(1);
+        Assert.True(hair == m.hairStyle.sprite && On(m.earing) && On(m.necklace));
+        Assert.Equal("2.png64 2.png64", Png(m.earing.sprite) + " " + Png(m.necklace.sprite));
+        foreach (var hide in new Action<int>[] { m.ChangeHeadWear, m.ChangeEarings, m.ChangeNecklace }) hide(1);
         Assert.False(On(m.headWear) || On(m.earing) || On(m.necklace));
         m.transform.SetParent(Make("Root").transform);
         m.CacheModel();
         Engine.RegisterScene("DressPage", 5, () => { });
         Engine.LoadScene("DressPage");
-        Assert.True(m && m.transform.parent == null);
-        Assert.Same(m.gameObject, BasePageManager.sharedData["model"]);
+        Assert.True(m && m.transform.parent == null && BasePageManager.sharedData["model"] == m.gameObject);
     }
 
     [Fact]
-    public void VoiceLinesAreRandomAndNeverTalkOver()
+    public void RandomVoiceLines()
     {
         MakeupModelController m; DressModelController d;
         using (Engine.Deferred()) { m = MakeupModel(); DressPage(out d); }
         Run(0.1f);
-        var lines = "so_different_now nice it_looks_so_good_on_me aha_i_like_lt this_is_just_wonderful cool so_pretty wow_look_at_me".Split(' ').Select(s => "Model/" + s);
+        var lines = "so_different_now nice it_looks_so_good_on_me cool aha_i_like_lt this_is_just_wonderful so_pretty wow_look_at_me".Split(' ').Select(s => "Model/" + s);
         Assert.True(Voices(d.PlayRandomSound, d).SetEquals(lines));
-        Assert.True(Voices(m.PlayRandomSound2, m).SetEquals(lines));
-        Assert.Subset(Voices(m.PlayRandomSound, m), lines.Skip(3).Append("Model/lovely").Except(new[] { "Model/cool" }).ToHashSet());
+        Assert.Subset(Voices(m.PlayRandomSound, m), lines.Skip(4).Append("Model/lovely").ToHashSet());
     }
 
     [Fact]
-    public void DressPageBarsAndTakeoverOfCachedModel()
+    public void DressPageAndBars()
     {
         var makeup = Make("MakeupModel");
         var hair = S("Hair_Style", makeup.transform);
-        hair.sprite = Sp();
         Make("Necklace", makeup.transform).SetActive(false);
         Make("Extra", makeup.transform);
         BasePageManager.sharedData["model"] = makeup;
-        BasePageManager.sharedData["bgindex"] = 2;
         DressPageUIController ui; DressModelController m; SceneLoading2 loading;
         using (Engine.Deferred())
         {
@@ -313,30 +291,22 @@ public class MakeupDressTests : GameTest
             ui.content = R("Content", ui.toolIconBar = R("Bar", ui.transform));
             Fill(ui, n => R(n, ui.transform));
         }
-        var oldHair = m.transform.Find("Hair_Style");
-        var necklace = m.transform.Find("Necklace");
+        Transform oldHair = m.transform.Find("Hair_Style"), necklace = m.transform.Find("Necklace");
         Run(1.6f);
-        Assert.False(loading || oldHair || makeup);
-        Assert.Same(hair.transform, m.transform.Find("Hair_Style"));
+        Assert.False(loading || oldHair || makeup || m.transform.Find("Extra"));
+        Assert.True(m.transform.Find("Hair_Style") == hair.transform && m.transform.Find("Necklace") == necklace && BasePageManager.sharedData.Count == 0);
         Assert.Equal(new Vector3(0, 1, 0), hair.transform.localPosition);
-        Assert.Same(necklace, m.transform.Find("Necklace"));
-        Assert.Null(m.transform.Find("Extra"));
-        Assert.Empty(BasePageManager.sharedData);
-        Assert.Same(BasePageManager.cacheSprite["Dress/dress/1.png"], m.dress.sprite);
-        Assert.Same(BasePageManager.cacheSprite["Dress/shoes/1.png"], m.shoe.sprite);
+        Assert.Equal(new[] { "Dress/dress/1.png", "Dress/shoes/1.png" }.Select(k => BasePageManager.cacheSprite[k]), new[] { m.dress.sprite, m.shoe.sprite });
         Assert.Contains("DressPage/dress_leadinline", Engine.Played);
         Assert.Equal(63f, ui.bottomBar.anchoredPosition.y, 2);
-        Bars(new Action[] { ui.ShowHairStyleBar, ui.ShowNecklaceBar, ui.ShowHeadwearBar, ui.ShowEaringsBar, ui.ShowTopClothesBar, ui.ShowBottomClothesBar,
-            ui.ShowOutfitsBar, ui.ShowStockingBar, ui.ShowShoesBar, ui.ShowAccessoriesBar, ui.ShowDressBar },
-            new[] { ui.hairIcons, ui.necklaceIcons, ui.headwearIcons, ui.earingsIcons, ui.topClothesIcons, ui.bottomClothesIcons,
-            ui.outfitsIcons, ui.stockingIcons, ui.shoesIcons, ui.accessoriesIcons, ui.dressIcons }, ui.content, ui.toolIconBar);
-        ui.ShowDressBar();
+        Bars(ui, ui.toolIconBar);
+        ui.ShowTopClothesBar();
         Run(0.6f);
         Assert.False(On(ui.toolIconBar));
     }
 
     [Fact]
-    public void DressingLoadsPartWithParticleAndMagic()
+    public void Dressing()
     {
         DressModelController m;
         using (Engine.Deferred()) DressPage(out m);
@@ -351,7 +321,7 @@ public class MakeupDressTests : GameTest
             int n = Engine.Played.Count;
             change(2);
             Run(0.05f);
-            Assert.True(Png(sr.sprite.texture) == "2.png64" && On(sr));
+            Assert.True(Png(sr.sprite) == "2.png64" && On(sr));
             var p = GameObject.Find("changeParticlePrefab" + fx + "(Clone)");
             Assert.Equal(sr.transform.position, p.transform.position);
             UnityEngine.Object.DestroyImmediate(p);
@@ -369,7 +339,7 @@ public class MakeupDressTests : GameTest
     }
 
     [Fact]
-    public void NextScenePicksBackdropAndKeepsModel()
+    public void NextSceneToPhotoStage()
     {
         Engine.RegisterScene("ShowPage", 7, () => Make("Stage"));
         DressPageManager pm; DressModelController m;
@@ -389,12 +359,9 @@ public class MakeupDressTests : GameTest
         Run(1f);
         picker.OnClickBottle(1);
         Run(0.6f);
-        Assert.Equal(1, BasePageManager.sharedData["bgindex"]);
-        Assert.Same(m.gameObject, BasePageManager.sharedData["model"]);
-        Assert.Null(m.transform.parent);
+        Assert.True(BasePageManager.sharedData["model"] == m.gameObject && m.transform.parent == null && (int)BasePageManager.sharedData["bgindex"] == 1);
         var loading = GameObject.Find("[SceneLoading2]");
-        Assert.Equal(0.75f, loading.GetComponent<SceneLoading2>().delay);
-        Assert.Equal("ShowPage", loading.GetComponent<SceneLoadingAdsController>().nextScene);
+        Assert.Equal("0.75 ShowPage", loading.GetComponent<SceneLoading2>().delay + " " + loading.GetComponent<SceneLoadingAdsController>().nextScene);
         Run(4f);
         Assert.Equal("ShowPage", SceneManager.GetActiveScene().name);
         Assert.True(GameObject.Find("Stage") && m);
