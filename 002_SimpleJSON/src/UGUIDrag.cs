@@ -80,7 +80,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!m_isDragging)
+        if (!m_isDragging || !canDrag)
         {
             return;
         }
