@@ -51,7 +51,7 @@ public abstract class GameTest : IDisposable
 
     protected static void Send<T>(GameObject go, Action<T> call)
     {
-        foreach (var h in go.GetComponents<T>()) call(h);
+        foreach (var h in go.GetComponents<T>()) if (!(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled) call(h);
     }
 
     protected static void Click(GameObject go)
