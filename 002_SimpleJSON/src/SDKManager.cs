@@ -40,7 +40,11 @@ public class SDKManager : MonoBehaviour {
         } else if (PlayerPrefs.GetInt("Contact") == 2) {
             contact = false;
         }
-
+        if (Application.platform == RuntimePlatform.Android) {
+            ac = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            ao = ac.GetStatic<AndroidJavaObject>("currentActivity");
+            StartCoroutine(SDKVerified());
+        }
     }
 
     IEnumerator SDKVerified() {
