@@ -134,7 +134,6 @@ namespace UnityEngine
         {
             get { return m_alive && m_activeSelf && !m_asset && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -305,7 +304,6 @@ namespace UnityEngine
         public override string name { get { return m_gameObject != null ? m_gameObject.name : base.name; } set { m_gameObject.name = value; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
@@ -397,12 +395,9 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.s_coroutines.Where(c => c.routine == routine).ToList()) c.Stop(); }
-        public void StopAllCoroutines() { foreach (var c in Engine.s_coroutines.Where(c => c.owner == this).ToList()) c.Stop(); }
 
         public void Invoke(string methodName, float time) { Engine.s_invokes.Add(new Engine.Invocation { owner = this, method = methodName, time = Time.time + time }); }
         public void CancelInvoke() { Engine.s_invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { Engine.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.s_invokes.Any(i => i.owner == this && i.method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

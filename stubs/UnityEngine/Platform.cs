@@ -96,11 +96,7 @@ namespace UnityEngine
         static T Get<T>(string key, T d) { object v; return s_prefs.TryGetValue(key, out v) && v is T ? (T)v : d; }
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { s_prefs[key] = value; }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static void SetString(string key, string value) { s_prefs[key] = value; }
-        public static bool HasKey(string key) { return s_prefs.ContainsKey(key); }
         public static void DeleteAll() { s_prefs.Clear(); }
-        public static void Save() { }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -142,8 +142,6 @@ namespace UnityEngine
         public Texture GetTexture(string n) { return Get<Texture>(n, null); }
         public void SetColor(string n, Color c) { m_props[n] = c; }
         public Color GetColor(string n) { return Get(n, Color.white); }
-        public void SetFloat(string n, float f) { m_props[n] = f; }
-        public float GetFloat(string n) { return Get(n, 0f); }
         public void SetInt(string n, int i) { m_props[n] = i; }
         public int GetInt(string n) { return Get(n, 0); }
     }
