@@ -39,7 +39,7 @@ namespace UnityEngine
         // Play on a paused source resumes it where it was, as UnPause does.
         public void Play()
         {
-            if (clip == null) return;
+            if (clip == null || !isActiveAndEnabled) return;
             if (!m_paused) time = 0;
             m_playing = true;
             m_paused = false;
