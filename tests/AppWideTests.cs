@@ -210,9 +210,9 @@ public class AppWideTests : GameTest
     }
 
     [Fact]
-    public void PurchaseFlagsShopGroupsAndSideIcons()
+    public void PurchaseFlagsShopAndGroups()
     {
-        var sdk = Make("X").AddComponent<SDKManager>();
+        Make("X").AddComponent<SDKManager>();
         PlayerPrefs.SetInt(UnlockManager.allBeautyItemsKey, 1);
         Engine.RegisterResource("ShopPopUp", Make("ShopPopUp"));
         Make("Canvas");
@@ -225,17 +225,14 @@ public class AppWideTests : GameTest
         Assert.Equal("Canvas", GameObject.Find("ShopPopUp(Clone)").transform.parent.name);
         Assert.True(iap.lockImg && !iap.GetComponent<UGUIDrag>().enabled);
         Assert.True(member.lockImg == lead.lockImg && lead.lockImg && !member.GetComponent<UGUIDrag>().enabled);
-        var icon = Make("I").AddComponent<ToolIconButton>();
-        icon.id = "icon"; icon.adUnlockSprite = Spr;
-        var um = UnlockManager.instance;
-        Assert.False(um.GetSideIconUnlockStatus(icon));
-        um.SetSideIconUnlock(icon);
-        sdk.number_1 = 1;
+        Click(member.gameObject);
         Sdk("onAdComplete");
-        Assert.True(um.GetSideIconUnlockStatus(icon) && sdk.number == 1);
-        icon.id = "icon2"; icon.unlockType = UnlockManager.Type.DressUp;
-        PlayerPrefs.SetInt(UnlockManager.allDressUpKey, 1);
-        Assert.True(um.GetSideIconUnlockStatus(icon));
+        Run(0.05f);
+        Assert.True(!lead.lockImg && lead.GetComponent<UGUIDrag>().enabled && member.GetComponent<UGUIDrag>().enabled);
+        g = Make("G").transform;
+        lead = Tool("g1", Spr, null, 0, g, "g"); Tool("g2", null, null, 0, g, "g");
+        Run(0.05f);
+        Assert.Null(lead.lockImg);
     }
 
     [Fact]
@@ -284,5 +281,8 @@ public class AppWideTests : GameTest
         Assert.True(fire.isPlaying && logo.transform.localScale.x > 1.01f);
         press(mid);
         Assert.Equal(new[] { "UI/button_common2" }, Engine.Played);
+        Run(5f);
+        press(mid);
+        Assert.Equal(2, Engine.Played.Count);
     }
 }

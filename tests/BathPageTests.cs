@@ -161,6 +161,10 @@ public class BathPageTests : GameTest
         Run(0.5f);
         Assert.Equal((true, 1f, false, false, 1, 1), state());
         Assert.Equal("click start end", log);
+        Drag(t.gameObject, At, At - new Vector2(35, 0));
+        Up(t, 300);
+        Run(1f);
+        Assert.Equal(new Vector3(0, -250), t.transform.localPosition);
         t.restrict = t.canEdgeFlip = true;
         Engine.SetMouse(new Vector2(10, 700), true);
         Drag(t.gameObject, At, new Vector2(10, 700), 5, false);

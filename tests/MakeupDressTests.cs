@@ -146,6 +146,42 @@ public class MakeupDressTests : GameTest
     }
 
     [Fact]
+    public void SideIconUnlocksAfterTheRewardVideo()
+    {
+        MakeupPageUIController ui; PageView view; MakeupModelController m;
+        using (Engine.Deferred()) { ui = MakeupUI(out view); m = MakeupModel(); }
+        Make("X").AddComponent<SDKManager>();
+        PlayerPrefs.SetInt(UnlockManager.allDressUpKey, 1);
+        Func<string, ToolIconButton> icon = id =>
+        {
+            var b = Make(id, ui.earingsIcons, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+            b.onClick.AddListener(() => m.ChangeEarings(2));
+            var i = b.gameObject.AddComponent<ToolIconButton>();
+            i.id = id; i.adUnlockSprite = Sp(); i.unlockType = id == "paid" ? UnlockManager.Type.DressUp : UnlockManager.Type.BeautyItems;
+            return i;
+        };
+        ToolIconButton locked = icon("ad"), paid = icon("paid");
+        Run(0.1f);
+        ui.ShowEaringBar();
+        Run(0.6f);
+        Assert.True(locked.transform.Find("lockImg") && !paid.transform.Find("lockImg"));
+        Click(locked.gameObject);
+        Run(0.1f);
+        Assert.Equal("showRewardVideo", Engine.AndroidCalls.Single().Key);
+        Assert.Null(m.earing.sprite);
+        GameObject.Find("SDKManager").SendMessage("onAdComplete");
+        Run(0.1f);
+        Assert.True(!locked.transform.Find("lockImg") && SDKManager.GetInstance().number == 0);
+        Click(locked.gameObject);
+        Run(0.1f);
+        Assert.NotNull(m.earing.sprite);
+        Assert.Equal(1, Engine.AndroidCalls.Count);
+        var again = icon("ad");
+        Run(0.1f);
+        Assert.Null(again.transform.Find("lockImg"));
+    }
+
+    [Fact]
     public void BrushTextures()
     {
         MakeupPageUIController ui;

@@ -118,8 +118,9 @@ public class SpaPageTests : GameTest
         model.CloseEye(); view.GotoPage(1, true);
         Assert.False(model.closeEye.activeSelf);
         Frames(25); Assert.Equal(0.5f, ps[0].GetCanvasAlpha(), 3);
-        Frames(25); Assert.Equal(new[] { false, true, true }, ps.Select(p => p.isInited)); Assert.False(model.faceDirty);
-        view.GotoPage(0, true); Frames(50); Assert.False(ps[2].isInited);
+        view.GotoPage(0, true); view.GotoPage(1, true);
+        Frames(25); Assert.Equal(0.5f, ps[0].GetCanvasAlpha(), 3);
+        Frames(25); Assert.Equal(new[] { false, true, false }, ps.Select(p => p.isInited)); Assert.False(model.faceDirty);
     }
 
     [Fact]

@@ -190,6 +190,7 @@ public class BaseTool : MonoBehaviour, ICanvasRaycastFilter,
                 if (tool != this && tool.groudId == groudId && tool.lockImg != null)
                 {
                     this.lockImg = tool.lockImg;
+                    this.id = tool.id;
                     this.adUnlockSprite = tool.adUnlockSprite;
                     this.iapUnlockSprite = tool.iapUnlockSprite;
                     UGUIDrag drag = this.GetComponent<UGUIDrag>();
@@ -209,11 +210,14 @@ public class BaseTool : MonoBehaviour, ICanvasRaycastFilter,
         {
             if (UnlockManager.instance.basetoo.id == id)
             {
-                Transform lockTrans = this.transform.Find("lockImg");
-                backups = lockTrans != null ? lockTrans.gameObject : null;
+                backups = m_lockImg != null ? m_lockImg.gameObject : null;
                 if (backups != null)
                 {
-                    this.GetComponent<UGUIDrag>().enabled = true;
+                    //同组的工具共用一个锁
+                    foreach (BaseTool tool in string.IsNullOrEmpty(groudId) ? new BaseTool[] { this } : this.transform.parent.GetComponentsInChildren<BaseTool>())
+                    {
+                        if (tool.lockImg == m_lockImg) tool.GetComponent<UGUIDrag>().enabled = true;
+                    }
                     Destroy(backups);
                     SDKManager.GetInstance().number = 0;
                 }

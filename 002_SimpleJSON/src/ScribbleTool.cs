@@ -161,8 +161,11 @@ public class ScribbleTool : BaseTool
 		// off.
 		if (!keepStatus)
 		{
-			StopCoroutine(FadeOutPaintCanvas());
-			StartCoroutine(FadeOutPaintCanvas());
+			if (m_fadeOutCanvas != null)
+			{
+				StopCoroutine(m_fadeOutCanvas);
+			}
+			m_fadeOutCanvas = StartCoroutine(FadeOutPaintCanvas());
 		}
 		DisableCurrentScribbleTool();
 	}
@@ -327,4 +330,5 @@ public class ScribbleTool : BaseTool
 	/// </summary>
 	private bool m_isMouseMoved = false;
 	private Vector3 m_mousePressPos;
+	private Coroutine m_fadeOutCanvas;
 }

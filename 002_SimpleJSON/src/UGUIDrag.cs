@@ -42,7 +42,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
             dragTarget = this.transform;
         }
-        m_startPos = dragTarget.position;
+        m_startPos = dragTarget.localPosition;
     }
 
     private Vector3 PointerWorldPos(PointerEventData eventData)
@@ -62,10 +62,10 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
             return;
         }
-        //缓动回去的途中再次拖拽，保留原来的起始位置
+        //缓动回去的途中再次拖拽，保留原来的起始位置（本地坐标，页面滑动后仍回到原位）
         if (!m_isBacking)
         {
-            m_startPos = dragTarget.position;
+            m_startPos = dragTarget.localPosition;
         }
         dragTarget.DOKill();
         m_isBacking = false;
@@ -128,7 +128,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         }
         m_isBacking = true;
         dragTarget.DOKill();
-        dragTarget.DOMove(m_startPos, 0.3f).OnComplete(() =>
+        dragTarget.DOLocalMove(m_startPos, 0.3f).OnComplete(() =>
         {
             m_isBacking = false;
             if (OnTweenOverAction != null)

@@ -206,9 +206,9 @@ namespace DG.Tweening
         {
             return To(target, () => target.localScale, v => target.localScale = v, endValue, duration, V3);
         }
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
-            return To(target, () => target.position, v => target.position = v, endValue, duration, V3);
+            return To(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, V3);
         }
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {

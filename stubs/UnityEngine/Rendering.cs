@@ -155,9 +155,11 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float duration = 5;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        float m_end;
+        /// <summary>True from Play until duration seconds have passed or Stop is called.</summary>
+        public bool isPlaying { get { return Time.time < m_end; } }
+        public void Play() { m_end = Time.time + duration; }
+        public void Stop() { m_end = 0; }
     }
 
     public struct AnimatorStateInfo

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI (Graphic, Image, RawImage, Text, Toggle, CanvasGroup,
+// Stand-in for Unity's UI (Graphic, Image, RawImage, Text, Toggle, Button, CanvasGroup,
 // RectTransformUtility), its event system (pointer data, handler interfaces; whether the pointer
 // is over the UI is set by the host part) and UnityEvent. Nothing is drawn or raycast.
 using System;
@@ -73,6 +73,16 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
+    }
+
+    /// <summary>Raises onClick on a pointer click while interactable, active and enabled.</summary>
+    [RequireComponent(typeof(RectTransform))]
+    public class Button : MonoBehaviour, EventSystems.IPointerClickHandler
+    {
+        public class ButtonClickedEvent : Events.UnityEvent { }
+        public bool interactable = true;
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        public void OnPointerClick(EventSystems.PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
     }
 }
 
