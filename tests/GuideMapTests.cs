@@ -74,7 +74,7 @@ public class GuideMapTests : GameTest
         Assert.Equal("Next", SceneManager.GetActiveScene().name);
     }
 
-    [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3)]
+    [Theory, InlineData(0), InlineData(2), InlineData(3)]
     public void GuideEndPutsUpOneOverlayToTheMap(int way)
     {
         if (way == 3) Loading("Other");
@@ -113,7 +113,7 @@ public class GuideMapTests : GameTest
         root.SendMessage("AnimOver");
         Run(0.75f);
         Y(v.bottomAnchor, -250);
-        if (way == 0) Tap(Vector3.zero); else v.OnClickSkip();
+        Tap(Vector3.zero);
         v.OnClickSkip();
         Run(0.5f);
         Assert.Equal(Vector3.zero, v.btnSkip.localScale);

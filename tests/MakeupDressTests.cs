@@ -175,7 +175,7 @@ public class MakeupDressTests : GameTest
         Click(locked.gameObject);
         Run(0.1f);
         Assert.NotNull(m.earing.sprite);
-        Assert.Equal(1, Engine.AndroidCalls.Count);
+        Assert.Single(Engine.AndroidCalls);
         var again = icon("ad");
         Run(0.1f);
         Assert.Null(again.transform.Find("lockImg"));
@@ -296,7 +296,7 @@ public class MakeupDressTests : GameTest
         m.CacheModel();
         Engine.RegisterScene("DressPage", 5, () => { });
         Engine.LoadScene("DressPage");
-        Assert.True(m && m.transform.parent == null && BasePageManager.sharedData["model"] == m.gameObject);
+        Assert.True(m && m.transform.parent == null && (GameObject)BasePageManager.sharedData["model"] == m.gameObject);
     }
 
     [Fact]
@@ -395,7 +395,7 @@ public class MakeupDressTests : GameTest
         Run(1f);
         picker.OnClickBottle(1);
         Run(0.6f);
-        Assert.True(BasePageManager.sharedData["model"] == m.gameObject && m.transform.parent == null && (int)BasePageManager.sharedData["bgindex"] == 1);
+        Assert.True((GameObject)BasePageManager.sharedData["model"] == m.gameObject && m.transform.parent == null && (int)BasePageManager.sharedData["bgindex"] == 1);
         var loading = GameObject.Find("[SceneLoading2]");
         Assert.Equal("0.75 ShowPage", loading.GetComponent<SceneLoading2>().delay + " " + loading.GetComponent<SceneLoadingAdsController>().nextScene);
         Run(4f);

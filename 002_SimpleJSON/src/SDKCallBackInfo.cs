@@ -18,7 +18,6 @@ public class SendInfo
 /// </summary>
 public class payCallBackInfo
 {
-    public string code;
     public string msg;
     public string param;
 }

@@ -41,7 +41,7 @@ namespace UnityEngine
         internal static void Fail(Exception e)
         {
             if (Error == null) Error = e;
-            Debug.LogError(e.ToString());
+            Debug.Log(e.ToString());
         }
 
         public static void Reset()
@@ -178,8 +178,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Logs.Add(message + ""); }
-        public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
     }
 
     public class YieldInstruction { }
@@ -192,12 +190,9 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -238,7 +233,7 @@ namespace UnityEngine
             m_wait = routine.Current;
             m_endOfFrame = m_wait is WaitForEndOfFrame;
             if (m_wait is WaitForSeconds) m_until = Time.time + ((WaitForSeconds)m_wait).m_Seconds;
-            if (m_wait is IEnumerator && !(m_wait is CustomYieldInstruction)) m_wait = owner.StartCoroutine((IEnumerator)m_wait);
+            if (m_wait is IEnumerator) m_wait = owner.StartCoroutine((IEnumerator)m_wait);
         }
     }
 }

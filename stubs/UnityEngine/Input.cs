@@ -12,7 +12,7 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
-    public struct Touch { public int fingerId; public Vector2 position; }
+    public struct Touch { public int fingerId; }
 
     public static class Input
     {
@@ -38,7 +38,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 3.84f;
 
         public static Camera main
@@ -93,11 +92,10 @@ namespace UnityEngine
     public sealed class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public Vector2 offset;
         internal override Vector2[] LocalCorners()
         {
             Vector2 h = size / 2;
-            return new[] { offset - h, offset + new Vector2(h.x, -h.y), offset + h, offset + new Vector2(-h.x, h.y) };
+            return new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), h, new Vector2(-h.x, h.y) };
         }
     }
 

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if (IsNull(obj)) return;
-            if (obj is Transform) { Debug.LogError("Can't destroy Transform component"); return; }
+            if (obj is Transform) { Debug.Log("Can't destroy Transform component"); return; }
             if (obj is GameObject) ((GameObject)obj).DestroyNow();
             else if (obj is Component) ((Component)obj).DestroyNow(true);
             else obj.m_alive = false;
@@ -113,9 +113,7 @@ namespace UnityEngine
         internal bool m_activeSelf = true, m_keep, m_asset;
         internal Transform m_transform;
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -128,7 +126,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy
         {
@@ -176,12 +173,11 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0, r.m_Type1 })
-                    if (req != null && GetComponent(req) == null)
-                    {
-                        if (req == typeof(RectTransform)) ToRectTransform();
-                        else AddComponent(req);
-                    }
+                if (GetComponent(r.m_Type0) == null)
+                {
+                    if (r.m_Type0 == typeof(RectTransform)) ToRectTransform();
+                    else AddComponent(r.m_Type0);
+                }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             var b = c as Behaviour;
@@ -251,19 +247,18 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             foreach (var c in m_components.OfType<MonoBehaviour>().ToList())
                 if (c.m_alive) received |= c.Send(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                Debug.Log("SendMessage " + methodName + " has no receiver!");
         }
 
         internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(name) { tag = tag, layer = layer, m_activeSelf = m_activeSelf };
+            var go = new GameObject(name) { tag = tag, m_activeSelf = m_activeSelf };
             map[this] = go;
             foreach (var c in m_components)
             {
@@ -300,7 +295,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public override string name { get { return m_gameObject != null ? m_gameObject.name : base.name; } set { m_gameObject.name = value; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
@@ -310,7 +304,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
 
         internal virtual void DestroyNow(bool detach)
@@ -405,12 +398,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 }

@@ -51,7 +51,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
-            if (c == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
+            if (c == null) { Debug.Log("PlayOneShot was called with a null AudioClip."); return; }
             m_oneShot = Math.Max(m_oneShot, c.length);
             Engine.Played.Add(c.name);
         }
@@ -69,7 +69,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -136,7 +136,6 @@ namespace UnityEngine
             return type.IsInstanceOfType(o) ? o : null;
         }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
             return new ResourceRequest { asset = Load<T>(path), isDone = true, progress = 1 };
@@ -160,7 +159,6 @@ namespace UnityEngine
             try { bytes = File.ReadAllBytes(path); }
             catch (Exception e) { error = e.Message; bytes = new byte[0]; }
         }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture
         {
             get
@@ -218,5 +216,5 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Rendering
 {
-    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
+    public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
 }

@@ -24,19 +24,16 @@ namespace UnityEngine
     }
 
     public enum SpriteMeshType { FullRect, Tight }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, name = texture ? texture.name : "" };
         }
     }
 
@@ -109,8 +106,6 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { Allocate(width, height); }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public bool Create() { return true; }
         public void Release() { }
         internal Color Get(int x, int y) { return x < 0 || y < 0 || x >= width || y >= height ? Color.clear : m_pixels[y * width + x]; }
     }
@@ -133,13 +128,11 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly System.Collections.Generic.Dictionary<string, object> m_props = new System.Collections.Generic.Dictionary<string, object>();
-        public Shader shader;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Texture mainTexture { set { SetTexture("_MainTex", value); } }
         T Get<T>(string n, T d) { object v; return m_props.TryGetValue(n, out v) ? (T)v : d; }
         public void SetTexture(string n, Texture t) { m_props[n] = t; }
-        public Texture GetTexture(string n) { return Get<Texture>(n, null); }
         public void SetColor(string n, Color c) { m_props[n] = c; }
         public Color GetColor(string n) { return Get(n, Color.white); }
         public void SetInt(string n, int i) { m_props[n] = i; }

@@ -1,12 +1,11 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the hierarchy and its local/world TRS.
 // A RectTransform's anchoredPosition is its local position (anchors and pivot at the centre).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 m_localPosition;
         internal Quaternion m_localRotation = Quaternion.identity;
@@ -29,7 +28,6 @@ namespace UnityEngine
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -67,7 +65,6 @@ namespace UnityEngine
 
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
-        public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
         public Transform FindChild(string n) { return Find(n); }
         public Transform Find(string n)
         {
@@ -95,7 +92,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         internal Vector2 m_sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
@@ -103,6 +99,5 @@ namespace UnityEngine
             set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
         }
         public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
-        public Rect rect { get { return new Rect(-m_sizeDelta.x * pivot.x, -m_sizeDelta.y * pivot.y, m_sizeDelta.x, m_sizeDelta.y); } }
     }
 }

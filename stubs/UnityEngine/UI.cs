@@ -102,7 +102,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position, pressPosition, delta;
         public bool dragging;
-        public int pointerId;
     }
 
     public interface IEventSystemHandler { }
