@@ -152,7 +152,7 @@ public class AppWideTests : GameTest
         Assert.Equal(new object[] { "p", "d", 6, 9 }, Args(9));
         Engine.AndroidCalls.Clear();
         Application.platform = RuntimePlatform.IPhonePlayer;
-        s.RequestAds(AdType.ShowBanner, 1); s.ShowPay("p", "d", 6, 9); s.Quit_Unity();
+        s.RequestAds(AdType.ShowBanner, 1); s.ShowPay("p", "d", 6, 9); s.Quit_Unity(); s.JumpCool();
         Assert.Empty(Engine.AndroidCalls);
     }
 

@@ -135,7 +135,7 @@ public class BathPageTests : GameTest
     public void ClickJumpsTheToolAndAnUpwardDragTakesItWithinItsZoneUntilReleased()
     {
         CollisionTriggerTool t = null;
-        Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.dragingParticle = Mk<ParticleSystem>("Fx", t.transform); });
+        Build(() => { t = Tool<CollisionTriggerTool>(0, Box(model.hair, 2)); t.tool_used_sprite = Spr(); t.tool_default_Image.rectTransform.anchorMin = new Vector2(0.5f, 0); t.dragingParticle = Mk<ParticleSystem>("Fx", t.transform); });
         Run(1.6f);
         var log = "";
         t.onToolClick.AddListener(() => log += "click ");
@@ -147,10 +147,10 @@ public class BathPageTests : GameTest
             GameObject.Find("[AudioManager]").GetComponents<AudioSource>().Count(a => a.loop && a.isPlaying), Count("Tools/end"));
         Click(t.gameObject);
         Run(0.1f);
-        Assert.Equal(25, img.rectTransform.anchoredPosition.y, 0);
+        Assert.Equal(50, img.rectTransform.anchoredPosition.y, 0);
         Up(t, 300);
         Run(0.4f);
-        Assert.Equal((0f, 1, 0), (img.rectTransform.anchoredPosition.y, Count("Tools/click"), Count("Tools/start")));
+        Assert.Equal((25f, 1, 0), (img.rectTransform.anchoredPosition.y, Count("Tools/click"), Count("Tools/start")));
         Drag(t.gameObject, At, At + new Vector2(100, 300), 5, false);
         Run(0.5f);
         Assert.Equal((false, 0f, true, true, 2, 0), state());

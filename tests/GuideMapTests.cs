@@ -63,13 +63,13 @@ public class GuideMapTests : GameTest
             Run(1f);
             Y(v.bottomAnchor, -250);
             if (skip) v.OnClickSkip(); else a[i].SendMessage("OnAnimOver");
-            if (i == 2) break;
+            if (i == 2 || skip) break;
             Run(0.8f);
             Assert.True(!a[i].gameObject.activeSelf && a[i + 1].gameObject.activeSelf && !a[i + 1].enabled);
             Run(0.76f);
             Assert.True(!v.maskImg.enabled && a[i + 1].enabled);
         }
-        Assert.Equal(skip ? 3 : 0, Count("UI/button2"));
+        Assert.Equal(skip ? 1 : 0, Count("UI/button2"));
         Run(skip ? 0.7f : 1.7f);
         Assert.Equal("Next", SceneManager.GetActiveScene().name);
     }
@@ -124,6 +124,9 @@ public class GuideMapTests : GameTest
         root.SendMessage("ShowNextScene");
         Assert.Equal("MapPage", Overlay("[SceneLoading2]").nextScene);
         Assert.Equal("guideOverScene", BasePageManager.sharedData["currentScene"]);
+        var g = Make("M").AddComponent<GuideOverPageManager>(); g.animators = new Animator[0]; g.animAudios = new AnimationAudios[0];
+        Engine.SendPause(true); Engine.SendPause(false);
+        Assert.Null(Overlay());
     }
 
     // Pauses, resumes twice; the sound (and animator) run again only once the one overlay is gone.

@@ -314,7 +314,7 @@ public class MakeupDressTests : GameTest
     public void DressPageAndBars()
     {
         var makeup = Make("MakeupModel");
-        var hair = S("Hair_Style", makeup.transform);
+        SpriteRenderer hair = S("Hair_Style", makeup.transform), dress = S("dress", makeup.transform);
         Make("Necklace", makeup.transform).SetActive(false);
         Make("Extra", makeup.transform);
         BasePageManager.sharedData["model"] = makeup;
@@ -330,7 +330,7 @@ public class MakeupDressTests : GameTest
         Transform oldHair = m.transform.Find("Hair_Style"), necklace = m.transform.Find("Necklace");
         Run(1.6f);
         Assert.False(loading || oldHair || makeup || m.transform.Find("Extra"));
-        Assert.True(m.transform.Find("Hair_Style") == hair.transform && m.transform.Find("Necklace") == necklace && BasePageManager.sharedData.Count == 0);
+        Assert.True(m.transform.Find("Hair_Style") == hair.transform && m.dress == dress && m.transform.Find("Necklace") == necklace && BasePageManager.sharedData.Count == 0);
         Assert.Equal(new Vector3(0, 1, 0), hair.transform.localPosition);
         Assert.Equal(new[] { "Dress/dress/1.png", "Dress/shoes/1.png" }.Select(k => BasePageManager.cacheSprite[k]), new[] { m.dress.sprite, m.shoe.sprite });
         Assert.Contains("DressPage/dress_leadinline", Engine.Played);

@@ -158,8 +158,8 @@ public class SpaPageTests : GameTest
         Assert.Equal(1.1f, foam.hand.transform.position.x, 3);
         Assert.Equal(new[] { 2, 2, 1, 1 }, new[] { box.childCount, Engine.Played.Count(s => s == "add"), start, end });
         Click(foam.gameObject); Run(0.6f); Assert.Null(Cur); Assert.False(foam.hand.gameObject.activeSelf);
-        Click(foam.gameObject); Move(shower, false, 0, 0);
-        Assert.Null(Cur); Assert.True(shower.showerParticle.isPlaying);
+        Click(foam.gameObject); Mouse(0, 0); Mouse(1, 0); Move(shower, false, 0, 0);
+        Assert.Null(Cur); Assert.True(shower.showerParticle.isPlaying); Assert.Equal(2, end);
         Move(shower, true); Run(0.3f); Assert.Equal(1, box.childCount);
         foam.ResetStatus(); Run(0.6f); Assert.Equal(0, box.childCount); Assert.False(foam.hand.gameObject.activeSelf);
     }
@@ -247,6 +247,7 @@ public class SpaPageTests : GameTest
         Mouse(0.5f, 0); Mouse(0.5f, 0, false); Assert.Equal(0.5f, a.hand.transform.position.x, 3); Assert.Equal(1, ends);
         Assert.Equal(new[] { Red, default(Color) }, new[] { Px(p, 0.5f, 0), Px(p, 0.06f, 0.08f) });
         Click(a.gameObject); Run(0.5f); Assert.Null(Cur); Assert.False(a.hand.gameObject.activeSelf);
+        Click(a.gameObject); Mouse(0, 0); Mouse(0.3f, 0); ScribbleTool.DisableCurrentScribbleTool(); Mouse(0.3f, 0); Assert.Equal(2, ends);
         Click(b.gameObject); Mouse(0, 0); Mouse(-0.5f, 0); Mouse(-0.5f, 0, false);
         Assert.Equal(new[] { Blue, Red }, new[] { Px(p, -0.5f, 0), Px(p, 0.5f, 0) });
     }

@@ -481,10 +481,10 @@ public class BaseTool : MonoBehaviour, ICanvasRaycastFilter,
         this.enabled = false;
         Sequence seq = DOTween.Sequence();
         float currentPosY = m_cacheDefaultPos.y;
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(currentPosY + jumpHeight, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(currentPosY, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(currentPosY + jumpHeight / 2, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(currentPosY, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(currentPosY + jumpHeight, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(currentPosY, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(currentPosY + jumpHeight / 2, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(currentPosY, 0.1f));
         seq.OnComplete(()=> { this.m_drag.enabled = true; this.enabled = true; });
         seq.Play();
 
@@ -492,10 +492,10 @@ public class BaseTool : MonoBehaviour, ICanvasRaycastFilter,
         {
             Sequence seqB = DOTween.Sequence();
             currentPosY = tool_bottom_img.rectTransform.anchoredPosition.y;
-            seqB.Append(tool_bottom_img.rectTransform.DOLocalMoveY(currentPosY - jumpHeight, 0.1f));
-            seqB.Append(tool_bottom_img.rectTransform.DOLocalMoveY(currentPosY, 0.1f));
-            seqB.Append(tool_bottom_img.rectTransform.DOLocalMoveY(currentPosY - jumpHeight / 2, 0.1f));
-            seqB.Append(tool_bottom_img.rectTransform.DOLocalMoveY(currentPosY, 0.1f));
+            seqB.Append(tool_bottom_img.rectTransform.DOAnchorPosY(currentPosY - jumpHeight, 0.1f));
+            seqB.Append(tool_bottom_img.rectTransform.DOAnchorPosY(currentPosY, 0.1f));
+            seqB.Append(tool_bottom_img.rectTransform.DOAnchorPosY(currentPosY - jumpHeight / 2, 0.1f));
+            seqB.Append(tool_bottom_img.rectTransform.DOAnchorPosY(currentPosY, 0.1f));
 
             seqB.Play();
         }

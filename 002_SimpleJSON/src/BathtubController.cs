@@ -99,5 +99,6 @@ public class BathtubController : MonoBehaviour
         c.a = 0;
         sr.color = c;
         sr.DOFade(1, 0.5f);
+        www.Dispose();
     }
 }

@@ -40,8 +40,7 @@ public class DressModelController : MonoBehaviour
 
         float rd = Random.value;
         if (rd > 0.9f) PlayModelSound("Model/so_different_now");
-
-        if (rd > 0.8f)
+        else if (rd > 0.8f)
             PlayModelSound("Model/nice");
         else if (rd > 0.7f)
             PlayModelSound("Model/it_looks_so_good_on_me");
@@ -91,6 +90,15 @@ public class DressModelController : MonoBehaviour
                         part.localPosition = d.localPosition;
                         part.localScale = d.localScale;
                         dic.Remove(part.name);
+                        //指向被替换部件的字段改指新部件
+                        SpriteRenderer o = d.GetComponent<SpriteRenderer>(), n = part.GetComponent<SpriteRenderer>();
+                        if (dress == o) dress = n;
+                        if (outfits == o) outfits = n;
+                        if (shoe == o) shoe = n;
+                        if (clothTop == o) clothTop = n;
+                        if (clothBottom == o) clothBottom = n;
+                        if (handThing == o) handThing = n;
+                        if (stocking == o) stocking = n;
                         Destroy(d.gameObject);
                     }
                 }
@@ -151,7 +159,7 @@ public class DressModelController : MonoBehaviour
             //粒子效果
             Transform temp = Instantiate<Transform>(changeParticlePrefab3);
             temp.position = dress.transform.position;
-            AudioManager.Instance.PlayMusic("UI/magic");
+            AudioManager.Instance.PlaySoundEffect("UI/magic");
         }));
     }
 

@@ -232,25 +232,25 @@ public class FoamTool : BaseTool
                     }
                 }
             }
+        }
 
-            if (Input.GetMouseButtonUp(0) && m_isMouseMoved)
+        if ((Input.GetMouseButtonUp(0) || currentTool != this) && m_isMouseMoved)
+        {
+            if (endDragSound)
             {
-                if (endDragSound)
-                {
-                    AudioManager.Instance.PlaySoundEffect(endDragSound, 1.0f);
-                }
-                else if (!string.IsNullOrEmpty(endDragSoundPath))
-                {
-                    AudioManager.Instance.PlaySoundEffect(endDragSoundPath, 1.0f);
-                }
-                if (!string.IsNullOrEmpty(m_dragingToolSoundId))
-                {
-					AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
-                    m_dragingToolSoundId = null;
-                }
-				m_isMouseMoved = false;
-				m_OnToolEnd.Invoke();
+                AudioManager.Instance.PlaySoundEffect(endDragSound, 1.0f);
             }
+            else if (!string.IsNullOrEmpty(endDragSoundPath))
+            {
+                AudioManager.Instance.PlaySoundEffect(endDragSoundPath, 1.0f);
+            }
+            if (!string.IsNullOrEmpty(m_dragingToolSoundId))
+            {
+				AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
+                m_dragingToolSoundId = null;
+            }
+			m_isMouseMoved = false;
+			m_OnToolEnd.Invoke();
         }
     }
 }

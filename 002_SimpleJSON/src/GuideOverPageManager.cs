@@ -49,7 +49,7 @@ public class GuideOverPageManager : MonoBehaviour
         }
         else
         {
-            if (! m_adLoading)
+            if (! m_adLoading && GameObject.FindGameObjectWithTag("SceneLoading") == null)
             {
                 GameObject go = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>("SceneLoading2"));
                 m_adLoading = go.GetComponent<SceneLoading2>();

@@ -50,6 +50,7 @@ public class GuideViewController : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect("UI/button2", 1f);
 
         loading.delay = 0f;
+        m_index = 2;
         OnGuideAnimOver();
     }
 

@@ -48,7 +48,7 @@ public class MakeupModelController : MonoBehaviour
         {
             PlayModelSound("Model/aha_i_like_lt");
         }
-        if (r > 0.8f)
+        else if (r > 0.8f)
         {
             PlayModelSound("Model/PlayModelSound");
         }
@@ -82,7 +82,7 @@ public class MakeupModelController : MonoBehaviour
         {
             PlayModelSound("Model/so_different_now");
         }
-        if (r > 0.8f)
+        else if (r > 0.8f)
         {
             PlayModelSound("Model/nice");
         }
@@ -190,6 +190,7 @@ public class MakeupModelController : MonoBehaviour
             if (m_isChangedContactLen)
             {
                 Destroy(eye.sprite.texture);
+                Destroy(eye.sprite);
             }
             eye.sprite = m_cacheEyeSprite;
             m_isChangedContactLen = false;

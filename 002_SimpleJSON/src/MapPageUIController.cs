@@ -46,6 +46,11 @@ public class MapPageUIController : MonoBehaviour
 	private SceneLoading2 m_adLoading;
 
 	/// <summary>
+	/// Whether the narration was playing at the last Update.
+	/// </summary>
+	private bool m_girlTalking;
+
+	/// <summary>
 	/// Start this instance.
 	/// </summary>
 	void Start ()
@@ -74,9 +79,11 @@ public class MapPageUIController : MonoBehaviour
 	/// </summary>
 	void Update ()
 	{
-		if (girlAudio && girlAudio.time == girlAudio.clip.length) {
+		// A clip that plays to its end stops and goes back to 0; a pause keeps its time.
+		if (girlAudio && m_girlTalking && !girlAudio.isPlaying && girlAudio.time == 0) {
 			DestroyGirl();
 		}
+		m_girlTalking = girlAudio && girlAudio.isPlaying;
 	}
 
 	/// <summary>

@@ -88,7 +88,11 @@ public class SDKManager : MonoBehaviour {
 
     #region Start Inspection 
     public void JumpCool() {
-        ao.Call("jump", 3);
+        if (Application.platform == RuntimePlatform.Android) {
+            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");//Referencing native SDK through code
+            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");//Referencing native SDK through code
+            jo.Call("jump", 3);
+        }
     }
     #endregion
 
@@ -127,6 +131,7 @@ public class SDKManager : MonoBehaviour {
         }
     }
     public void RequestAd(AdType Type) {
+        if (Application.platform != RuntimePlatform.Android) return;
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");//Referencing native SDK through code 
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");//Referencing native SDK through code
         if (jo != null) {
@@ -150,6 +155,7 @@ public class SDKManager : MonoBehaviour {
                 jo.Call("showSplashAd");//Call of ShowSplashAd Method
             }
         }
+        jc.Dispose();
     }
 
     #endregion

@@ -295,38 +295,39 @@ public class ScribbleTool : BaseTool
 					}
 				}
 			}
+		}
 
-			if (Input.GetMouseButtonUp(0))
+		if (Input.GetMouseButtonUp(0) || currentTool != this)
+		{
+			// A tap that never passed the threshold invokes m_OnToolStart without a matching
+			// m_OnToolEnd.
+			if (m_isMouseMoved)
 			{
-				// A tap that never passed the threshold invokes m_OnToolStart without a matching
-				// m_OnToolEnd.
-				if (m_isMouseMoved)
+				if (endDragSound)
 				{
-					if (endDragSound)
-					{
-						AudioManager.Instance.PlaySoundEffect(endDragSound);
-					}
-					else if (!string.IsNullOrEmpty(endDragSoundPath))
-					{
-						AudioManager.Instance.PlaySoundEffect(endDragSoundPath);
-					}
-
-					if (!string.IsNullOrEmpty(m_dragingToolSoundId))
-					{
-						AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
-						m_dragingToolSoundId = null;
-					}
-
-					m_isMouseMoved = false;
-					painterCanvas.EndDraw();
-					m_OnToolEnd.Invoke();
+					AudioManager.Instance.PlaySoundEffect(endDragSound);
 				}
+				else if (!string.IsNullOrEmpty(endDragSoundPath))
+				{
+					AudioManager.Instance.PlaySoundEffect(endDragSoundPath);
+				}
+
+				if (!string.IsNullOrEmpty(m_dragingToolSoundId))
+				{
+					AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
+					m_dragingToolSoundId = null;
+				}
+
+				m_isMouseMoved = false;
+				painterCanvas.EndDraw();
+				m_OnToolEnd.Invoke();
 			}
 		}
 	}
 
 	/// <summary>
-	/// True from the moment the threshold is crossed until the release that ends the stroke.
+	/// True from the moment the threshold is crossed until the release, or the frame this tool is
+	/// no longer current, that ends the stroke.
 	/// </summary>
 	private bool m_isMouseMoved = false;
 	private Vector3 m_mousePressPos;

@@ -73,9 +73,7 @@ public class ShowPageModelController : MonoBehaviour
 		float temp = Random.value;
 		if (temp > 0.9f) {
 			PlayModelSound ("Model/so_different_now");
-		}
-
-		if (temp > 0.8f) {
+		} else if (temp > 0.8f) {
 			PlayModelSound ("Model/nice");
 		} else if (temp > 0.7f) {
 			PlayModelSound ("Model/it_looks_so_good_on_me");

@@ -64,7 +64,7 @@ namespace UnityEngine
             if (time >= clip.length)
             {
                 if (loop) time %= clip.length;
-                else { time = clip.length; m_playing = false; }
+                else { time = 0; m_playing = false; }
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the hierarchy and its local/world TRS.
-// A RectTransform's anchoredPosition is its local position (anchors and pivot at the centre).
+// A RectTransform's anchoredPosition is its local position less the anchors' point in the parent
+// (pivots at the centre, the parent's size its sizeDelta).
 using System;
 using System.Collections.Generic;
 
@@ -92,11 +93,16 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         internal Vector2 m_sizeDelta = new Vector2(100, 100);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
 
+        Vector3 AnchorPoint
+        {
+            get { var p = m_parent as RectTransform; return p == null ? Vector3.zero : Vector3.Scale((anchorMin + anchorMax) / 2 - new Vector2(0.5f, 0.5f), p.m_sizeDelta); }
+        }
         public Vector2 anchoredPosition
         {
-            get { return m_localPosition; }
-            set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
+            get { return m_localPosition - AnchorPoint; }
+            set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z) + AnchorPoint; }
         }
         public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
     }
