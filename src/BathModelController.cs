@@ -162,7 +162,7 @@ public class BathModelController : MonoBehaviour
         }
 
         //克隆一份
-        SpriteRenderer newHair = Instantiate(currentHair) as SpriteRenderer;
+        SpriteRenderer newHair = Instantiate(currentHair);
         newHair.sprite = currentHair.sprite;
         newHair.transform.parent = hair.transform.parent;
         newHair.transform.localScale = hair.transform.localScale;

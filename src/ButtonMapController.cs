@@ -22,7 +22,7 @@ public class ButtonMapController : MonoBehaviour
 					if (result)
 					{
 						GameObject loadingSceneGo =
-							Instantiate(Resources.Load<GameObject>("SceneLoading2")) as GameObject;
+							Instantiate(Resources.Load<GameObject>("SceneLoading2"));
 						SceneLoadingAdsController sceneAdsController = loadingSceneGo.AddComponent<SceneLoadingAdsController>();
 						sceneAdsController.nextScene = "MapPage";
 						enabled = false;

@@ -49,10 +49,10 @@ public class DressPageManager : BasePageManager
             temp.localScale = Vector3.one;
             temp.GetComponent<ShowPageBgSelectPopUp>().Show((index) =>
             {
-                BasePageManager.sharedData["bgindex"] = (object)index;
+                BasePageManager.sharedData["bgindex"] = index;
                 modelController.transform.parent = null;
                 DontDestroyOnLoad(modelController.gameObject);
-                BasePageManager.sharedData["model"] =(object) modelController.gameObject;
+                BasePageManager.sharedData["model"] = modelController.gameObject;
 
                 GameObject go = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>("SceneLoading2"));
                 go.name = "[SceneLoading2]";

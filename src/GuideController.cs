@@ -23,7 +23,7 @@ public class GuideController : MonoBehaviour
         {
             if (!m_adLoading)
             {
-                GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2"));
+                GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2"));
                 m_adLoading = go.GetComponent<SceneLoading2>();
                 m_adLoading.OnRemoved += OnRemoveAdLoading;
                 go.AddComponent<SceneLoadingAdsController>();

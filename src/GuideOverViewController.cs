@@ -112,7 +112,7 @@ public class GuideOverViewController : MonoBehaviour
     {
         if (GameObject.FindGameObjectWithTag("SceneLoading") == null)
         {
-            GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("SceneLoading2"));
+            GameObject go = Instantiate(Resources.Load<GameObject>("SceneLoading2"));
             go.name = "[SceneLoading2]";
 
             var sceneLoadingAds = go.AddComponent<SceneLoadingAdsController>();

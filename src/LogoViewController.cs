@@ -19,7 +19,7 @@ public class LogoViewController : MonoBehaviour {
         {
             if (GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime > 1.0f)
             {
-                if (Physics2D.OverlapPoint((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition)) == GetComponent<Collider2D>())
+                if (Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition)) == GetComponent<Collider2D>())
                 {
                     if (!fireParticle.isPlaying)
                     {

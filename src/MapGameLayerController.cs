@@ -27,7 +27,7 @@ public class MapGameLayerController : MonoBehaviour
         magicParticle.Play();
         AudioManager.Instance.PlaySoundEffect("GuidePage/magic", 1f);
 
-        GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2")) as GameObject;
+        GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2"));
         go.GetComponent<SceneLoading2>().delay = 2f;
 
         SceneLoadingAdsController c = go.AddComponent<SceneLoadingAdsController>();
@@ -66,7 +66,7 @@ public class MapGameLayerController : MonoBehaviour
             magicParticle.Play();
             AudioManager.Instance.PlaySoundEffect("GuidePage/magic", 1f);
 
-            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2")) as GameObject;
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("SceneLoading2"));
             go.GetComponent<SceneLoading2>().delay = 2f;
             SceneLoadingAdsController c = go.AddComponent<SceneLoadingAdsController>();
             c.isAutoRemoveLoading = false;

@@ -132,7 +132,7 @@ public class MapPageUIController : MonoBehaviour
 			// Only one overlay exists at a time; its OnRemoved event clears m_adLoading and
 			// resumes the narration.
 			if (!m_adLoading) {
-				GameObject adLoading = (GameObject)Instantiate (Resources.Load<GameObject> ("SceneLoading2"));
+				GameObject adLoading = Instantiate (Resources.Load<GameObject> ("SceneLoading2"));
 				m_adLoading = adLoading.GetComponent<SceneLoading2> ();
 				m_adLoading.OnRemoved += OnRemoveAdLoading;
 				adLoading.AddComponent<SceneLoadingAdsController> ();

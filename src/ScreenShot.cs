@@ -4,10 +4,6 @@ public class ScreenShot
 {
 	private static byte[] m_bytes = null;
 
-	public ScreenShot()
-	{
-	}
-
 	public static byte[] imgBytes
 	{
 		get
@@ -89,7 +85,6 @@ public class ScreenShot
 
 	public static void Clear()
 	{
-		byte[] clearBytes = null;
-		m_bytes = clearBytes;
+		m_bytes = null;
 	}
 }

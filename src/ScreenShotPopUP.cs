@@ -38,7 +38,7 @@ public class ScreenShotPopUP : MonoBehaviour
 		pic.texture = texture;
 		// Matches the picture to the capture's aspect ratio while keeping one side. For a 2:1
 		// capture in a 400×300 frame (ratio 1.33), the height stays 300 and the width becomes 600.
-		float textureSc = (float)texture.width / (float)texture.height;
+		float textureSc = (float)texture.width / texture.height;
 		float currSc = pic.rectTransform.sizeDelta.x / pic.rectTransform.sizeDelta.y;
 		if (currSc > textureSc) {
 			Vector2 size = pic.rectTransform.sizeDelta;

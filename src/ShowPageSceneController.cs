@@ -93,7 +93,7 @@ public class ShowPageSceneController : MonoBehaviour
 			Transform people = m_currentBg.FindChild ("people" + index);
 			people.GetComponent<SpriteRenderer> ().sprite = BasePageManager.cacheSprite ["Show/people_" + index + ".png"];
 
-			Transform particle = (Transform)Instantiate (showPeopleParticlePrefab);
+			Transform particle = Instantiate (showPeopleParticlePrefab);
 			particle.parent = people;
 			particle.localPosition = Vector3.zero;
 			AudioManager.Instance.PlaySoundEffect ("UI/magic");

@@ -99,7 +99,7 @@ public class ShowPageUIController : MonoBehaviour
 	public void OnClickBgSelectButton ()
 	{
 		AudioManager.Instance.PlaySoundEffect ("UI/button1");
-		Transform bgSelectPop = (Transform)Instantiate (bgSelectPopPrefab);
+		Transform bgSelectPop = Instantiate (bgSelectPopPrefab);
 		// The pop-up is parented under this transform with zero position and unit scale, so it
 		// sits at this transform's origin.
 		bgSelectPop.SetParent (transform);
@@ -113,7 +113,7 @@ public class ShowPageUIController : MonoBehaviour
 	public void OnClickPeopleSelectButton ()
 	{
 		AudioManager.Instance.PlaySoundEffect ("UI/button1");
-		Transform peopleSelectPop = (Transform)Instantiate (peopleSelectPopPrefab);
+		Transform peopleSelectPop = Instantiate (peopleSelectPopPrefab);
 		peopleSelectPop.SetParent (transform);
 		peopleSelectPop.localPosition = Vector3.zero;
 		peopleSelectPop.localScale = Vector3.one;
@@ -125,7 +125,7 @@ public class ShowPageUIController : MonoBehaviour
 	public void OnClickCamera ()
 	{
 		AudioManager.Instance.PlaySoundEffect ("UI/button_camera");
-		Transform screenshotPop = (Transform)Instantiate (screenshotPopPrefab);
+		Transform screenshotPop = Instantiate (screenshotPopPrefab);
 		screenshotPop.SetParent (transform);
 		screenshotPop.localPosition = Vector3.zero;
 		screenshotPop.localScale = Vector3.one;

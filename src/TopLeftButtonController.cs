@@ -49,7 +49,7 @@ public class TopLeftButtonController : MonoBehaviour
         int audio = PlayerPrefs.GetInt("audio",1);
         btnAudio.GetComponent<Toggle>().isOn = audio == 1;
         btnAudio.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioButtonChange);
-        AudioListener.volume = (float)audio;
+        AudioListener.volume = audio;
 
         yield return new WaitForSeconds(1);
 
