@@ -15,8 +15,6 @@ public class BathPageUIController : MonoBehaviour
 
     public RectTransform pageViewTouchBlockLayer;
 
-    private Vector2 m_brushPos;
-
     private int m_pageIndex;
 
     void Start()
