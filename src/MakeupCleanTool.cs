@@ -1,5 +1,4 @@
 using UnityEngine;
-using role;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using role;
 using UnityEngine.Events;
 using DG.Tweening;
 using UnityEngine.EventSystems;
