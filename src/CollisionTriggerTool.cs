@@ -50,7 +50,7 @@ public class CollisionTriggerTool : BaseTool
     {
         base.OnDragToolBegin(drag, eventData);
 
-        if (colliders != null && colliders.Length > 0 && colliders != null)
+        if (colliders != null && colliders.Length > 0)
         {
             foreach (var col in colliders)
             {
@@ -71,7 +71,7 @@ public class CollisionTriggerTool : BaseTool
     protected override void OnDragToolEnd(UGUIDrag drag, PointerEventData eventData)
     {
         base.OnDragToolEnd(drag, eventData);
-        if (colliders != null && colliders.Length > 0 && colliders != null)
+        if (colliders != null && colliders.Length > 0)
         {
             foreach (var col in colliders)
             {

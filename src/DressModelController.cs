@@ -75,13 +75,13 @@ public class DressModelController : MonoBehaviour
             Dictionary<string, Transform> dic = new Dictionary<string, Transform>();
             for (int i = 0; i < transform.childCount; i++)
             {
-                Transform temp = transform.GetChild(i);
-                dic[temp.name] = temp;
+                Transform child = transform.GetChild(i);
+                dic[child.name] = child;
             }
-            Transform temp1 = (BasePageManager.sharedData["model"] as GameObject).transform;
-            foreach (Transform part in temp1.GetComponentsInChildren<Transform>())
+            Transform savedModel = (BasePageManager.sharedData["model"] as GameObject).transform;
+            foreach (Transform part in savedModel.GetComponentsInChildren<Transform>())
             {
-                if (part != temp1)
+                if (part != savedModel)
                 {
                     if (part.gameObject.activeSelf && dic.ContainsKey(part.name))
                     {
@@ -103,7 +103,7 @@ public class DressModelController : MonoBehaviour
                     }
                 }
             }
-            Destroy(temp1.gameObject);
+            Destroy(savedModel.gameObject);
             dic.Clear();
         }
         BasePageManager.sharedData.Clear();

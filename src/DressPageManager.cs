@@ -57,8 +57,8 @@ public class DressPageManager : BasePageManager
                 GameObject go = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>("SceneLoading2"));
                 go.name = "[SceneLoading2]";
                 go.GetComponent<SceneLoading2>().delay = 0.75f;
-                SceneLoadingAdsController temp1 = go.AddComponent<SceneLoadingAdsController>();
-                temp1.nextScene = "ShowPage";
+                SceneLoadingAdsController sceneAdsController = go.AddComponent<SceneLoadingAdsController>();
+                sceneAdsController.nextScene = "ShowPage";
              });
             
         }

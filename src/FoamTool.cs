@@ -72,10 +72,10 @@ public class FoamTool : BaseTool
         {
             currentTool.ResetAnim();
 
-            FoamTool scribbleTool = currentTool as FoamTool;
-            scribbleTool.hand.DOKill();
-            scribbleTool.hand.DOFade(0, 0.5f).OnComplete(()=> {
-                scribbleTool.hand.gameObject.SetActive(false);
+            FoamTool foamTool = currentTool as FoamTool;
+            foamTool.hand.DOKill();
+            foamTool.hand.DOFade(0, 0.5f).OnComplete(()=> {
+                foamTool.hand.gameObject.SetActive(false);
             });
             currentTool = null;
         }
@@ -89,7 +89,7 @@ public class FoamTool : BaseTool
 
             for (int i = 0; i < foamAddContainer.childCount; i++)
             {
-                RemoveFoarmAnim(foamAddContainer.GetChild(i));
+                RemoveFoamAnim(foamAddContainer.GetChild(i));
             }
 
             hand.DOKill();
@@ -155,13 +155,13 @@ public class FoamTool : BaseTool
 
             if (foamsDictionary.ContainsKey(key) && Vector2.Distance(localPos, checkVec2) < radius)
             {
-                RemoveFoarmAnim(foamsDictionary[key]);
+                RemoveFoamAnim(foamsDictionary[key]);
                 foamsDictionary.Remove(key);
             }
         }
     }
 
-    void RemoveFoarmAnim(Transform foam)
+    void RemoveFoamAnim(Transform foam)
     {
         if (removeFoamSound)
         {
@@ -216,13 +216,13 @@ public class FoamTool : BaseTool
                     }
                 }
                 if (m_isMouseMoved){
-                    Vector2 worldPos;
-                    if (hand && RectTransformUtility.ScreenPointToLocalPointInRectangle(hand.transform.parent as RectTransform, Input.mousePosition, Camera.main, out worldPos))
+                    Vector2 localPos;
+                    if (hand && RectTransformUtility.ScreenPointToLocalPointInRectangle(hand.transform.parent as RectTransform, Input.mousePosition, Camera.main, out localPos))
                     {
 
                         if (hand.transform.GetSiblingIndex() == hand.transform.parent.childCount - 1)
                         {
-                            hand.rectTransform.anchoredPosition = worldPos;
+                            hand.rectTransform.anchoredPosition = localPos;
                             AddFoam(hand.transform.position);
                         }
                     }

@@ -31,9 +31,9 @@ public class GlobalManager : MonoBehaviour {
 	private SceneLoading2 m_adLoading;
 
 	// ad
-	private void OnApplicationPause(bool flag) {
+	private void OnApplicationPause(bool pauseStatus) {
 		
-		if (flag) {
+		if (pauseStatus) {
 			return;
 		}
 

@@ -6,9 +6,9 @@ public class GuideController : MonoBehaviour
     public AnimationAudios[] animAudios;
     SceneLoading2 m_adLoading;
 
-    void OnApplicationPause(bool flag)
+    void OnApplicationPause(bool pauseStatus)
     {
-        if (flag)
+        if (pauseStatus)
         {
             foreach (var a in animators)
             {

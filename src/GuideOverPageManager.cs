@@ -33,9 +33,9 @@ public class GuideOverPageManager : MonoBehaviour
         }
     }
 
-    void OnApplicationPause(bool flag)
+    void OnApplicationPause(bool pauseStatus)
     {
-        if (flag)
+        if (pauseStatus)
         {
             foreach (var item in animators)
             {

@@ -37,36 +37,36 @@ public class MakeupCleanTool:BaseTool{
 		m_OnToolStart.Invoke ();
 	}
 	
-	protected virtual RenderTexturePainter CreateTempPainter(RenderTexturePainter sourcePainer)
+	protected virtual RenderTexturePainter CreateTempPainter(RenderTexturePainter sourcePainter)
 	{
 		GameObject tempObj = new GameObject("temp paint canvas");
-		RenderTexturePainter tmpTex = tempObj.AddComponent<RenderTexturePainter>();
-		tmpTex.sortingLayer = sourcePainer.sortingLayer;
-		tmpTex.sortingOrder = sourcePainer.sortingOrder;
-		tmpTex.userSourceTexSize = false;
-		tmpTex.canvasWidth = sourcePainer.canvasWidth;
-		tmpTex.canvasHeight = sourcePainer.canvasHeight;
-		tmpTex.paintShader = sourcePainer.paintShader;
-		tmpTex.scribbleShader = sourcePainer.scribbleShader;
-		tmpTex.paintType = RenderTexturePainter.PaintType.Scribble;
+		RenderTexturePainter tempPainter = tempObj.AddComponent<RenderTexturePainter>();
+		tempPainter.sortingLayer = sourcePainter.sortingLayer;
+		tempPainter.sortingOrder = sourcePainter.sortingOrder;
+		tempPainter.userSourceTexSize = false;
+		tempPainter.canvasWidth = sourcePainter.canvasWidth;
+		tempPainter.canvasHeight = sourcePainter.canvasHeight;
+		tempPainter.paintShader = sourcePainter.paintShader;
+		tempPainter.scribbleShader = sourcePainter.scribbleShader;
+		tempPainter.paintType = RenderTexturePainter.PaintType.Scribble;
 		
-		Texture2D cCopyTex = new Texture2D(sourcePainer.renderTexture.width, sourcePainer.renderTexture.height, TextureFormat.ARGB32, false);
-		RenderTexture.active = sourcePainer.renderTexture;
+		Texture2D cCopyTex = new Texture2D(sourcePainter.renderTexture.width, sourcePainter.renderTexture.height, TextureFormat.ARGB32, false);
+		RenderTexture.active = sourcePainter.renderTexture;
 		cCopyTex.ReadPixels(new Rect(0, 0, cCopyTex.width, cCopyTex.height), 0, 0);
 		cCopyTex.Apply();
 		RenderTexture.active = null;
-		tmpTex.sourceTex = cCopyTex;
-		tmpTex.penTex = penTex != null ? penTex : sourcePainer.penTex;
-		tmpTex.brushScale = penScale;
-		tmpTex.isAutoInit = false;
-		tmpTex.isAutoDestroy = true;
-		tmpTex.isEraser = true;
-		tmpTex.transform.parent = sourcePainer.transform.parent;
-		tmpTex.transform.localPosition = sourcePainer.transform.localPosition + new Vector3(0, 0, -0.001f);
-		tmpTex.transform.localScale = sourcePainer.transform.localScale;
-		tmpTex.transform.localRotation = sourcePainer.transform.localRotation;
-		tmpTex.Init();
-		return tmpTex;
+		tempPainter.sourceTex = cCopyTex;
+		tempPainter.penTex = penTex != null ? penTex : sourcePainter.penTex;
+		tempPainter.brushScale = penScale;
+		tempPainter.isAutoInit = false;
+		tempPainter.isAutoDestroy = true;
+		tempPainter.isEraser = true;
+		tempPainter.transform.parent = sourcePainter.transform.parent;
+		tempPainter.transform.localPosition = sourcePainter.transform.localPosition + new Vector3(0, 0, -0.001f);
+		tempPainter.transform.localScale = sourcePainter.transform.localScale;
+		tempPainter.transform.localRotation = sourcePainter.transform.localRotation;
+		tempPainter.Init();
+		return tempPainter;
 	}
 
 	protected override void OnDragTool(UGUIDrag drag, PointerEventData eventData)
@@ -88,15 +88,15 @@ public class MakeupCleanTool:BaseTool{
 		for(int i = 0; i < m_tempPainterCanvas.Count ; i++){
 			RenderTexturePainter painter = painterCanvas[i];
 			painter.gameObject.SetActive(true);
-			RenderTexturePainter tmpPaintWall = m_tempPainterCanvas[i];
-			if (tmpPaintWall != null)
+			RenderTexturePainter tempPainter = m_tempPainterCanvas[i];
+			if (tempPainter != null)
 			{
-				paintMat.SetTexture("_SourceTex", tmpPaintWall.sourceTex);
-				paintMat.SetTexture("_RenderTex", tmpPaintWall.renderTexture);
+				paintMat.SetTexture("_SourceTex", tempPainter.sourceTex);
+				paintMat.SetTexture("_RenderTex", tempPainter.renderTexture);
 				painter.ResetCanvas();
-				painter.ClickDraw(Camera.main.WorldToScreenPoint(tmpPaintWall.transform.position), Camera.main, tmpPaintWall.renderTexture, paintMat, null);
-				DestroyImmediate(tmpPaintWall.sourceTex);
-				DestroyImmediate(tmpPaintWall.gameObject);
+				painter.ClickDraw(Camera.main.WorldToScreenPoint(tempPainter.transform.position), Camera.main, tempPainter.renderTexture, paintMat, null);
+				DestroyImmediate(tempPainter.sourceTex);
+				DestroyImmediate(tempPainter.gameObject);
 			}
 		}
 		m_tempPainterCanvas.Clear();

@@ -121,10 +121,10 @@ public class MapPageUIController : MonoBehaviour
 	/// <summary>
 	/// Raises the application pause event.
 	/// </summary>
-	/// <param name="flag">If set to <c>true</c> flag.</param>
-	void OnApplicationPause (bool flag)
+	/// <param name="pauseStatus">True when the application is paused.</param>
+	void OnApplicationPause (bool pauseStatus)
 	{
-		if (flag) {
+		if (pauseStatus) {
 			if (girlAudio && girlAudio.gameObject.activeSelf) {
 				girlAudio.Pause ();
 			}

@@ -276,16 +276,16 @@ public class ScribbleTool : BaseTool
 				}
 				if (m_isMouseMoved)
 				{
-					Vector2 outVector2;
+					Vector2 localPos;
 					// With a hand, the hand is moved to the pointer and the stroke is drawn at the
 					// hand's position, but nothing is drawn unless the hand is the topmost
 					// sibling. Without a hand, or if the conversion fails, the raw mouse position
 					// is drawn.
-					if (hand && RectTransformUtility.ScreenPointToLocalPointInRectangle(hand.transform.parent as RectTransform, Input.mousePosition, Camera.main, out outVector2))
+					if (hand && RectTransformUtility.ScreenPointToLocalPointInRectangle(hand.transform.parent as RectTransform, Input.mousePosition, Camera.main, out localPos))
 					{
 						if (hand.transform.GetSiblingIndex() == hand.transform.parent.childCount - 1)
 						{
-							hand.rectTransform.anchoredPosition = outVector2;
+							hand.rectTransform.anchoredPosition = localPos;
 							painterCanvas.Drawing(Camera.main.WorldToScreenPoint(hand.transform.position));
 						}
 					}

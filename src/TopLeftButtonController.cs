@@ -177,10 +177,10 @@ public class TopLeftButtonController : MonoBehaviour
 		back_1.SetActive (false);
     }
 
-    public void OnAudioButtonChange(bool flag)
+    public void OnAudioButtonChange(bool isOn)
     {
-        btnAudio.GetComponent<Toggle>().isOn = flag;
-        PlayerPrefs.SetInt("audio",flag?1:0);
-        AudioListener.volume = flag ? 1 : 0;
+        btnAudio.GetComponent<Toggle>().isOn = isOn;
+        PlayerPrefs.SetInt("audio",isOn?1:0);
+        AudioListener.volume = isOn ? 1 : 0;
     }
 }
