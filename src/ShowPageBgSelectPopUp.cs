@@ -41,10 +41,10 @@ public class ShowPageBgSelectPopUp : MonoBehaviour
 			// Bottle i starts growing 0.3 + 0.1·i s in, so the third bottle starts at 0.5 s.
 			bottles [i].DOScale (Vector3.one, 0.5f).SetEase (Ease.OutBack).SetDelay (0.3f + 0.1f * i);
 		}
-		StartCoroutine (PlayShowSOund ());
+		StartCoroutine (PlayShowSound ());
 	}
 
-	private IEnumerator PlayShowSOund ()
+	private IEnumerator PlayShowSound ()
 	{
 		yield return new WaitForSeconds (0.1f);
 		AudioManager.Instance.PlaySoundEffect ("UI/button2");

@@ -44,7 +44,7 @@ public class ShowPagePeopleSelectPopUp : MonoBehaviour
 			people [i].DOScale (Vector3.one, 0.5f).SetEase (Ease.OutBack).SetDelay (0.3f + 0.1f * i);
 		}
 
-		StartCoroutine (PlayShowSOund ());
+		StartCoroutine (PlayShowSound ());
 
 		RectTransform canvasRT = GameObject.Find ("/Canvas").transform as RectTransform;
 		// Places the button 50 units in from half the canvas size on each axis; a 1024×768 canvas
@@ -53,7 +53,7 @@ public class ShowPagePeopleSelectPopUp : MonoBehaviour
 		btnClose.transform.DOScale (Vector3.one, 0.5f).SetDelay (1f).SetEase (Ease.OutBounce);
 	}
 	
-	private IEnumerator PlayShowSOund ()
+	private IEnumerator PlayShowSound ()
 	{
 		yield return new WaitForSeconds (0.1f);
 		AudioManager.Instance.PlaySoundEffect ("UI/button2");

@@ -17,7 +17,7 @@ using DG.Tweening;
 public class ShowPageUIController : MonoBehaviour
 {
 	public RectTransform[] particleBtns;
-	private Vector2[] m_partcleBtnsPos;
+	private Vector2[] m_particleBtnsPos;
 	private bool m_isShowParticleBtns;
 
 	public Image mask;
@@ -29,10 +29,10 @@ public class ShowPageUIController : MonoBehaviour
 	{
 		mask.gameObject.SetActive (false);
 
-		// Show and hide read m_partcleBtnsPos, so this must run before either of them.
-		m_partcleBtnsPos = new Vector2[particleBtns.Length];
+		// Show and hide read m_particleBtnsPos, so this must run before either of them.
+		m_particleBtnsPos = new Vector2[particleBtns.Length];
 		for (int i = 0; i < particleBtns.Length; i++) {
-			m_partcleBtnsPos [i] = particleBtns [i].anchoredPosition;
+			m_particleBtnsPos [i] = particleBtns [i].anchoredPosition;
 			particleBtns [i].anchoredPosition = new Vector2 (0, particleBtns [i].anchoredPosition.y);
 			particleBtns [i].gameObject.SetActive (false);
 		}
@@ -59,7 +59,7 @@ public class ShowPageUIController : MonoBehaviour
 			// Killing running tweens lets a show interrupt a half-finished hide, whose OnComplete
 			// would otherwise deactivate the button.
 			btn.DOKill ();
-			btn.DOAnchorPosX (m_partcleBtnsPos [i].x, 0.3f).SetEase (Ease.OutBack);
+			btn.DOAnchorPosX (m_particleBtnsPos [i].x, 0.3f).SetEase (Ease.OutBack);
 		}
 	}
 
